@@ -1,0 +1,436 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System;
+using TMClientAccess;
+using TMClientAccessArgs;
+
+
+#nullable disable
+namespace TMClientAccess
+{
+  public partial class CtiLogin : IDisposable
+  {
+    private EventHandler<ConnectionStateArgs> _OnConnectionState;
+    private EventHandler<MenuCommandArgs> _OnMenuCommand;
+    private EventHandler<ShowPhoneListArgs> _OnShowPhoneList;
+    private EventHandler<RaiseClientArgs> _OnRaiseClient;
+    private EventHandler<LoginArgs> _OnLogin;
+    private EventHandler<ClientCloseArgs> _OnClientClose;
+    private EventHandler<LicenseInfoArgs> _OnLicenseInfo;
+    private EventHandler<LocaleInfoArgs> _OnLocaleInfo;
+    private static CtiLogin m_This;
+    private GCHandle m_hGC;
+
+    /// <summary>
+    /// Clears the pointer held by the unmanaged side before the handle is freed. This ordering
+    /// means the pointer is gone by the time the handle that kept this object reachable is
+    /// released. GCHandle.Free throws InvalidOperationException on a handle that is not allocated,
+    /// so this must run only once per allocation.
+    /// </summary>
+    private void FreeGCHandles()
+    {
+      Module1.g_pCBCtiLogin = 0;
+      this.m_hGC.Free();
+      // Keeps the object alive until the free has completed.
+      GC.KeepAlive((object) this);
+    }
+
+    /// <summary>
+    /// Read-only; comes straight from GetOptions each time it is read.
+    /// </summary>
+    public uint StartOptions => this.GetOptions();
+
+    public string ConfigFileName => this.GetIniFileName();
+
+    public string OwnNumber
+    {
+      get => this.GetOwnerNumber();
+      set => this.SetOwnerNumber(value);
+    }
+
+    public string OwnName
+    {
+      get => this.GetOwnerName();
+      set => this.SetOwnerName(value);
+    }
+
+    public string ServerName
+    {
+      get => this.GetServerName();
+      set => this.SetServerName(value);
+    }
+
+    public uint Port
+    {
+      get => this.GetPortNumber();
+      set => this.SetPortNumber(value);
+    }
+
+    public bool ClientActive => this.IsClientActive();
+
+    public uint ClientCount => this.GetClientCount();
+
+    public string StartAppPath => this.GetStartAppPath();
+
+    public string StartAppParam => this.GetStartAppParam();
+
+    public bool ShowIcon
+    {
+      get => this.GetShowIcon();
+      set => this.SetShowIcon(value);
+    }
+
+    public bool AutoConnect
+    {
+      get => this.GetAutoConnect();
+      set => this.SetAutoConnect(value);
+    }
+
+    public bool AssistedTelephony
+    {
+      get => this.GetAssistedTelephony();
+      set => this.SetAssistedTelephony(value);
+    }
+
+    public bool ShowMenu
+    {
+      get => this.GetShowMenu();
+      set => this.SetShowMenu(value);
+    }
+
+    public bool AutoLogin
+    {
+      get => this.GetAutoLogin();
+      set => this.SetAutoLogin(value);
+    }
+
+    public bool HotKey
+    {
+      get => this.GetHotKey();
+      set => this.SetHotKey(value);
+    }
+
+    public bool PhoneIcon
+    {
+      get => this.GetPhoneIcon();
+      set => this.SetPhoneIcon(value);
+    }
+
+    public bool CheckConnection
+    {
+      get => this.GetCheckConnection();
+      set => this.SetCheckConnection(value);
+    }
+
+    public bool AutoAnswer
+    {
+      get => this.GetAutoAnswer();
+      set => this.SetAutoAnswer(value);
+    }
+
+    public bool QuickMouseDial
+    {
+      get => this.GetQuickMouseDial();
+      set => this.SetQuickMouseDial(value);
+    }
+
+    public virtual event EventHandler<ConnectionStateArgs> OnConnectionState
+    {
+      // Synchronized accessors lock on this instance, so concurrent subscribe and unsubscribe
+      // calls cannot lose a delegate in the combine step.
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnConnectionState = (EventHandler<ConnectionStateArgs>) Delegate.Combine((Delegate) this._OnConnectionState, (Delegate) value);
+        // Keeps the object alive until the delegate field is written.
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnConnectionState = (EventHandler<ConnectionStateArgs>) Delegate.Remove((Delegate) this._OnConnectionState, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    /// <summary>
+    /// Copies the delegate into a local before testing it. A concurrent remove then cannot null the
+    /// field between the check and the call. With no subscribers the event is silently skipped.
+    /// </summary>
+    [SpecialName]
+    protected virtual void raise_OnConnectionState(object value0, ConnectionStateArgs value1)
+    {
+      EventHandler<ConnectionStateArgs> connectionState = this._OnConnectionState;
+      if (connectionState == null)
+        return;
+      connectionState((object) value0, value1);
+    }
+
+    public virtual event EventHandler<MenuCommandArgs> OnMenuCommand
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnMenuCommand = (EventHandler<MenuCommandArgs>) Delegate.Combine((Delegate) this._OnMenuCommand, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnMenuCommand = (EventHandler<MenuCommandArgs>) Delegate.Remove((Delegate) this._OnMenuCommand, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    [SpecialName]
+    protected virtual void raise_OnMenuCommand(object value0, MenuCommandArgs value1)
+    {
+      EventHandler<MenuCommandArgs> onMenuCommand = this._OnMenuCommand;
+      if (onMenuCommand == null)
+        return;
+      onMenuCommand((object) value0, value1);
+    }
+
+    public virtual event EventHandler<ShowPhoneListArgs> OnShowPhoneList
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnShowPhoneList = (EventHandler<ShowPhoneListArgs>) Delegate.Combine((Delegate) this._OnShowPhoneList, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnShowPhoneList = (EventHandler<ShowPhoneListArgs>) Delegate.Remove((Delegate) this._OnShowPhoneList, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    [SpecialName]
+    protected virtual void raise_OnShowPhoneList(object value0, ShowPhoneListArgs value1)
+    {
+      EventHandler<ShowPhoneListArgs> showPhoneList = this._OnShowPhoneList;
+      if (showPhoneList == null)
+        return;
+      showPhoneList((object) value0, value1);
+    }
+
+    public virtual event EventHandler<RaiseClientArgs> OnRaiseClient
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnRaiseClient = (EventHandler<RaiseClientArgs>) Delegate.Combine((Delegate) this._OnRaiseClient, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnRaiseClient = (EventHandler<RaiseClientArgs>) Delegate.Remove((Delegate) this._OnRaiseClient, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    [SpecialName]
+    protected virtual void raise_OnRaiseClient(object value0, RaiseClientArgs value1)
+    {
+      EventHandler<RaiseClientArgs> onRaiseClient = this._OnRaiseClient;
+      if (onRaiseClient == null)
+        return;
+      onRaiseClient((object) value0, value1);
+    }
+
+    public virtual event EventHandler<LoginArgs> OnLogin
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnLogin = (EventHandler<LoginArgs>) Delegate.Combine((Delegate) this._OnLogin, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnLogin = (EventHandler<LoginArgs>) Delegate.Remove((Delegate) this._OnLogin, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    [SpecialName]
+    protected virtual void raise_OnLogin(object value0, LoginArgs value1)
+    {
+      EventHandler<LoginArgs> onLogin = this._OnLogin;
+      if (onLogin == null)
+        return;
+      onLogin((object) value0, value1);
+    }
+
+    public virtual event EventHandler<ClientCloseArgs> OnClientClose
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnClientClose = (EventHandler<ClientCloseArgs>) Delegate.Combine((Delegate) this._OnClientClose, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnClientClose = (EventHandler<ClientCloseArgs>) Delegate.Remove((Delegate) this._OnClientClose, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    [SpecialName]
+    protected virtual void raise_OnClientClose(object value0, ClientCloseArgs value1)
+    {
+      EventHandler<ClientCloseArgs> onClientClose = this._OnClientClose;
+      if (onClientClose == null)
+        return;
+      onClientClose((object) value0, value1);
+    }
+
+    public virtual event EventHandler<LicenseInfoArgs> OnLicenseInfo
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnLicenseInfo = (EventHandler<LicenseInfoArgs>) Delegate.Combine((Delegate) this._OnLicenseInfo, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnLicenseInfo = (EventHandler<LicenseInfoArgs>) Delegate.Remove((Delegate) this._OnLicenseInfo, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    [SpecialName]
+    protected virtual void raise_OnLicenseInfo(object value0, LicenseInfoArgs value1)
+    {
+      EventHandler<LicenseInfoArgs> onLicenseInfo = this._OnLicenseInfo;
+      if (onLicenseInfo == null)
+        return;
+      onLicenseInfo((object) value0, value1);
+    }
+
+    public virtual event EventHandler<LocaleInfoArgs> OnLocaleInfo
+    {
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      add
+      {
+        this._OnLocaleInfo = (EventHandler<LocaleInfoArgs>) Delegate.Combine((Delegate) this._OnLocaleInfo, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+      [MethodImpl(MethodImplOptions.Synchronized)]
+      remove
+      {
+        this._OnLocaleInfo = (EventHandler<LocaleInfoArgs>) Delegate.Remove((Delegate) this._OnLocaleInfo, (Delegate) value);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    [SpecialName]
+    protected virtual void raise_OnLocaleInfo(object value0, LocaleInfoArgs value1)
+    {
+      EventHandler<LocaleInfoArgs> onLocaleInfo = this._OnLocaleInfo;
+      if (onLocaleInfo == null)
+        return;
+      onLocaleInfo((object) value0, value1);
+    }
+
+    /// <summary>
+    /// Native callback entry point. It is static, so it reaches the instance only through m_This,
+    /// which must be set before any notification arrives. A_0 is shifted down by 1045, so case n
+    /// handles code 1045 + n. For example, 1055 lands on case 10 (menu command) and 1057 on case 12
+    /// (raise client). Codes below 1045, or above int.MaxValue once cast, go negative and match no
+    /// case, so they are ignored.
+    /// </summary>
+    private static void EvCallbackProc(uint A_0, ulong A_1, long A_2)
+    {
+      switch ((int) A_0 - 1045)
+      {
+        case 0:
+          // Code 1045 passes only A_2 on to the network message translator. A_1 is not used here.
+          CtiLogin.TranslateNetworkMessage(A_2);
+          break;
+        case 1:
+          // Codes 1046 and 1047 both report a connection state, fixed at 255 and 65535
+          // respectively. Handlers tell the two codes apart only by that value.
+          ConnectionStateArgs args1 = new ConnectionStateArgs((uint) byte.MaxValue);
+          CtiLogin mThis1 = CtiLogin.m_This;
+          mThis1.raise_OnConnectionState((object) mThis1, args1);
+          break;
+        case 2:
+          ConnectionStateArgs args2 = new ConnectionStateArgs((uint) ushort.MaxValue);
+          CtiLogin mThis2 = CtiLogin.m_This;
+          mThis2.raise_OnConnectionState((object) mThis2, args2);
+          break;
+        // Codes 1048 through 1054 are received but deliberately produce no event.
+        case 3:
+        case 4:
+        case 5:
+        case 6:
+        case 7:
+        case 8:
+        case 9:
+          break;
+        case 10:
+          CtiLogin mThis3 = CtiLogin.m_This;
+          // The cast keeps only the low 32 bits of A_1 as the menu command id.
+          mThis3.raise_OnMenuCommand((object) mThis3, new MenuCommandArgs((uint) A_1));
+          break;
+        case 11:
+          // The phone list event fires only when A_2 equals 515. Any other A_2 under code 1056 is
+          // dropped silently.
+          if (A_2 != 515L)
+            break;
+          ShowPhoneListArgs args3 = new ShowPhoneListArgs();
+          CtiLogin mThis4 = CtiLogin.m_This;
+          mThis4.raise_OnShowPhoneList((object) mThis4, args3);
+          break;
+        case 12:
+          RaiseClientArgs args4 = new RaiseClientArgs();
+          CtiLogin mThis5 = CtiLogin.m_This;
+          mThis5.raise_OnRaiseClient((object) mThis5, args4);
+          break;
+      }
+    }
+
+    /// <summary>
+    /// Always reports false. There is no backing state for this option.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    private bool GetQuickMouseDial() => false;
+
+    /// <summary>
+    /// The value is discarded, so QuickMouseDial keeps reading false after any assignment.
+    /// </summary>
+    private void SetQuickMouseDial([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+    }
+
+    /// <summary>
+    /// Handles are released only on the explicit disposing path (A_0 true). A call with false does
+    /// nothing.
+    /// </summary>
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+      if (A_0)
+        this.FreeGCHandles();
+    }
+
+    /// <summary>
+    /// Suppresses finalization after releasing the handles. A second Dispose call reaches
+    /// FreeGCHandles again.
+    /// </summary>
+    public void Dispose()
+    {
+      this.Dispose(true);
+      GC.SuppressFinalize((object) this);
+      GC.KeepAlive((object) this);
+    }
+  }
+}

@@ -1,0 +1,382 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using TMClientAccessArgs;
+
+namespace TMClientAccess
+{
+    public partial class Telephony : IDisposable
+    {
+        /// <summary>
+        /// Clears the static callback pointer before freeing the handle, so the native side stops
+        /// seeing this instance before its pinning handle goes away. m_hGC.Free throws
+        /// InvalidOperationException if the handle was never allocated or was already freed, so a
+        /// second disposal reaches this call again and throws.
+        /// </summary>
+        private unsafe void Cleanup()
+        {Module1.g_pCBTelephony = 0L;m_hGC.Free();GC.KeepAlive(this);}
+        
+        private EventHandler<CallStateArgs> m_OnCallState;
+
+        private EventHandler<CallNumberArgs> m_OnCallNumber;
+
+        private EventHandler<ProtocolDataArgs> m_OnProtocolData;
+
+        private EventHandler<GroupMemberArgs> m_OnGroupMember;
+
+        private EventHandler<SendUserStateArgs>m_OnSendUserState;
+
+        private EventHandler<SendAddressArgs> m_OnSendAddress;
+
+        private EventHandler<ObjectOfRedirectArgs> m_OnObjectOfRedirect;
+
+        private EventHandler<ConfNotifyArgs> m_OnConfNotify;
+
+        private EventHandler<IdentityArgs> m_OnIdentity;
+
+        private EventHandler<CallReminderArgs> m_OnCallReminder;
+
+        private EventHandler<ForwardingStateArgs> m_OnForwardingState;
+
+        private EventHandler<AcdCancelClientArgs> m_OnAcdCancelClient;
+
+        private EventHandler<TransferPendInfoArgs>m_OnTransferPendInfo;
+
+        /// <summary>
+        /// Static, so one instance is shared by the whole process; a second Telephony object
+        /// created later would share this one field.
+        /// </summary>
+        private static Telephony m_This;
+
+        public string LastDialedNumber
+        {
+            get
+            {
+                return GetLastDialedNumber();
+            }
+        }
+
+        public string ForwardingDest
+        {
+            get
+            {
+                return GetForwardingDest();
+            }
+        }
+
+        /// <summary>
+        /// The U1 marshalling matches a one-byte native boolean.
+        /// </summary>
+        public bool ForwardingState
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return GetForwardingState();
+            }
+        }
+
+        /// <summary>
+        /// Each get and set goes straight through to the accessor methods and is not cached, so two
+        /// reads can differ if the native state changes in between.
+        /// </summary>
+        public uint UserCallInfo
+        {
+            get
+            {
+                return GetUserCallInfo();
+            }
+            set
+            {
+                SetUserCallInfo(value);
+            }
+        }
+
+        public uint DialKey
+        {
+            get
+            {
+                return GetDialKey();
+            }
+            set
+            {
+                SetDialKey(value);
+            }
+        }
+
+        public uint DropKey
+        {
+            get
+            {
+                return GetDropKey();
+            }
+            set
+            {
+                SetDropKey(value);
+            }
+        }
+
+        public uint DialSpecialKey
+        {
+            get
+            {
+                return GetDialSpecialKey();
+            }
+            set
+            {
+                SetDialSpecialKey(value);
+            }
+        }
+
+        public uint DropSpecialKey
+        {
+            get
+            {
+                return GetDropSpecialKey();
+            }
+            set
+            {
+                SetDropSpecialKey(value);
+            }
+        }
+
+        /// <summary>
+        /// Marshalled as a one-byte boolean in both directions, so the native side must read and
+        /// write a single byte.
+        /// </summary>
+        public bool PrivateState
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return GetPrivateState();
+            }
+            [param: MarshalAs(UnmanagedType.U1)]
+            set
+            {
+                SetPrivateState(value);
+            }
+        }
+
+        /// <summary>
+        /// Each accessor locks the instance while it rebuilds the delegate list, so concurrent
+        /// subscribe and unsubscribe calls cannot lose a handler. Removing a handler that was never
+        /// added leaves the list unchanged, and adding the same handler twice makes it run twice.
+        /// </summary>
+        public virtual event EventHandler<CallStateArgs> OnCallState
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnCallState = (EventHandler<CallStateArgs>)Delegate.Combine(m_OnCallState, (Delegate)value);
+            // Keeps this instance reachable until the combined delegate has been stored.
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnCallState = (EventHandler<CallStateArgs>)Delegate.Remove(m_OnCallState, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        /// <summary>
+        /// Copies the field into a local first, so a handler removed on another thread between the
+        /// null check and the call cannot cause a NullReferenceException. A handler removed during
+        /// raising may still receive this one event.
+        /// </summary>
+        [SpecialName]
+        protected virtual void raise_OnCallState(object value0, CallStateArgs value1)
+        {var b=m_OnCallState;if(b!=null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<CallNumberArgs> OnCallNumber
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnCallNumber = (EventHandler<CallNumberArgs>)Delegate.Combine(m_OnCallNumber, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnCallNumber = (EventHandler<CallNumberArgs>)Delegate.Remove(m_OnCallNumber, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnCallNumber(object value0, CallNumberArgs value1)
+        {var b=m_OnCallNumber;if(b!= null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<ProtocolDataArgs> OnProtocolData
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnProtocolData = (EventHandler<ProtocolDataArgs>)Delegate.Combine(m_OnProtocolData, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnProtocolData = (EventHandler<ProtocolDataArgs>)Delegate.Remove(m_OnProtocolData, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnProtocolData(object value0, ProtocolDataArgs value1)
+        {var b=m_OnProtocolData;if(b!=null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<GroupMemberArgs> OnGroupMember
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnGroupMember = (EventHandler<GroupMemberArgs>)Delegate.Combine(m_OnGroupMember, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnGroupMember = (EventHandler<GroupMemberArgs>)Delegate.Remove(m_OnGroupMember, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnGroupMember(object value0, GroupMemberArgs value1)
+        {var b=m_OnGroupMember;if(b!=null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<SendUserStateArgs> OnSendUserState
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnSendUserState = (EventHandler<SendUserStateArgs>)Delegate.Combine(m_OnSendUserState, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnSendUserState = (EventHandler<SendUserStateArgs>)Delegate.Remove(m_OnSendUserState, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnSendUserState(object value0, SendUserStateArgs value1)
+        {var b=m_OnSendUserState;if(b!= null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<SendAddressArgs> OnSendAddress
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnSendAddress = (EventHandler<SendAddressArgs>)Delegate.Combine(m_OnSendAddress, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnSendAddress = (EventHandler<SendAddressArgs>)Delegate.Remove(m_OnSendAddress, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnSendAddress(object value0, SendAddressArgs value1)
+        {var b=m_OnSendAddress;if(b!= null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<ObjectOfRedirectArgs> OnObjectOfRedirect
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnObjectOfRedirect = (EventHandler<ObjectOfRedirectArgs>)Delegate.Combine(m_OnObjectOfRedirect, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnObjectOfRedirect = (EventHandler<ObjectOfRedirectArgs>)Delegate.Remove(m_OnObjectOfRedirect, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnObjectOfRedirect(object value0, ObjectOfRedirectArgs value1)
+        {var b=m_OnObjectOfRedirect;if(b!= null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<ConfNotifyArgs> OnConfNotify
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnConfNotify = (EventHandler<ConfNotifyArgs>)Delegate.Combine(m_OnConfNotify, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnConfNotify = (EventHandler<ConfNotifyArgs>)Delegate.Remove(m_OnConfNotify, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnConfNotify(object value0, ConfNotifyArgs value1)
+        {var b=m_OnConfNotify;if(b!= null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<IdentityArgs> OnIdentity
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnIdentity = (EventHandler<IdentityArgs>)Delegate.Combine(m_OnIdentity, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnIdentity = (EventHandler<IdentityArgs>)Delegate.Remove(m_OnIdentity, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnIdentity(object value0, IdentityArgs value1)
+        {var b=m_OnIdentity;if(b!= null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<CallReminderArgs> OnCallReminder
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnCallReminder = (EventHandler<CallReminderArgs>)Delegate.Combine(m_OnCallReminder, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnCallReminder = (EventHandler<CallReminderArgs>)Delegate.Remove(m_OnCallReminder, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnCallReminder(object value0, CallReminderArgs value1)
+        {var b=m_OnCallReminder;if(b!= null){b((object)value0, value1);}}
+
+        public virtual event EventHandler<ForwardingStateArgs> OnForwardingState
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnForwardingState = (EventHandler<ForwardingStateArgs>)Delegate.Combine(m_OnForwardingState, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnForwardingState = (EventHandler<ForwardingStateArgs>)Delegate.Remove(m_OnForwardingState, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+
+        [SpecialName]
+        protected virtual void raise_OnForwardingState(object value0, ForwardingStateArgs value1)
+        {var b= m_OnForwardingState;if(b!=null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<AcdCancelClientArgs> OnAcdCancelClient
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnAcdCancelClient = (EventHandler<AcdCancelClientArgs>)Delegate.Combine(m_OnAcdCancelClient, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnAcdCancelClient = (EventHandler<AcdCancelClientArgs>)Delegate.Remove(m_OnAcdCancelClient, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnAcdCancelClient(object value0, AcdCancelClientArgs value1)
+        {var b=m_OnAcdCancelClient;if(b!=null){b((object)value0, value1);}}
+        
+        public virtual event EventHandler<TransferPendInfoArgs> OnTransferPendInfo
+        {
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            add{m_OnTransferPendInfo = (EventHandler<TransferPendInfoArgs>)Delegate.Combine(m_OnTransferPendInfo, (Delegate)value);
+            GC.KeepAlive((object)this);}
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            remove{m_OnTransferPendInfo = (EventHandler<TransferPendInfoArgs>)Delegate.Remove(m_OnTransferPendInfo, (Delegate)value);
+            GC.KeepAlive((object)this);}
+        }
+        
+        [SpecialName]
+        protected virtual void raise_OnTransferPendInfo(object value0, TransferPendInfoArgs value1)
+        {var b=m_OnTransferPendInfo;if(b!= null){b((object)value0, value1);}}
+
+        /// <summary>
+        /// Native event entry point. Only message 1045 is acted on, and only A_2 is passed on to
+        /// TranslateNetworkMessage; every other message id and A_1 are ignored without any error.
+        /// </summary>
+        private static unsafe void EvCallbackProc(uint A_0, ulong A_1, long A_2)
+        { if (A_0 == 1045) TranslateNetworkMessage(A_2); }
+
+        /// <summary>
+        /// Released in Cleanup; the code here never allocates it, so it must be allocated before
+        /// Dispose runs.
+        /// </summary>
+        private GCHandle m_hGC;
+
+        /// <summary>
+        /// Cleanup runs only when A_0 is true, so a call with false releases nothing and leaves the
+        /// static callback pointer and the handle as they were.
+        /// </summary>
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        {if (A_0)Cleanup();}
+
+        /// <summary>
+        /// Suppressing finalization is only correct while Dispose(true) does all of the cleanup; no
+        /// other path here releases the handle or the static pointer.
+        /// </summary>
+        public void Dispose()
+        {Dispose(true);GC.SuppressFinalize(this);GC.KeepAlive(this);}
+    }
+}
