@@ -15,11 +15,6 @@ struct CRegTool
     long CVarTypePointer;
 }
 
-/// <summary>
-/// Native callback shape: a numeric code and an untyped data pointer.
-/// </summary>
-unsafe delegate void DelDataCallbackProc(uint A_0, void* A_1);
-
 [StructLayout(LayoutKind.Sequential, Size = 64), NativeCppClass]
 struct EHExceptionRecord
 {

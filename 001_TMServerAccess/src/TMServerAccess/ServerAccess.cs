@@ -196,6 +196,15 @@ namespace TMServerAccess
 
         #region ConstructionDestruction
 
+        /// <summary>
+        /// the TAPIMaster ServerAccess library constructor
+        /// </summary>
+        public unsafe Telephony()
+        {
+            m_This = this;   // save objects for callback
+            TMServerAccessTorleTiaFuncs.g_pCBTelephony = TMServerAccessTorleTiaFuncs.KeepCallback(EvCallbackProc, ref g_hGC);
+        }
+
         void g_Dispose()
         {
             // The stored callback pointer is zeroed before the handle is released, so that slot
@@ -459,6 +468,15 @@ namespace TMServerAccess
 
         #region ConstructionDestruction
 
+        /// <summary>
+        /// the TAPIMaster ServerAccess library constructor
+        /// </summary>
+        public unsafe ClientCom()
+        {
+            m_This = this;   // save objects for callback
+            TMServerAccessTorleTiaFuncs.g_pCBClientCom = TMServerAccessTorleTiaFuncs.KeepCallback(EvCallbackProc, ref g_hGC);
+        }
+
         void g_Dispose()
         {
             // As in Telephony, the client-communication callback slot is cleared first and the
@@ -549,6 +567,15 @@ namespace TMServerAccess
 
         #endregion
         #region ConstructionDestruction
+
+        /// <summary>
+        /// the TAPIMaster ServerAccess library constructor
+        /// </summary>
+        public unsafe CtiConvert()
+        {
+            m_This = this;   // save objects for callback
+            TMServerAccessTorleTiaFuncs.g_pCBCtiConvert = TMServerAccessTorleTiaFuncs.KeepCallback(EvCallbackProc, ref g_hGC);
+        }
 
         void g_Dispose()
         {
@@ -651,11 +678,12 @@ namespace TMServerAccess
         /// <summary>
         /// the TAPIMaster ServerAccess library constructor
         /// </summary>
-        public PBXInfo()
+        public unsafe PBXInfo()
         {
             // The static callback finds its instance through this field, so creating a second
             // PBXInfo sends all later login events to the newest instance only.
             m_This = this;   // save objects for callback
+            TMServerAccessTorleTiaFuncs.g_pCBPBXInfo = TMServerAccessTorleTiaFuncs.KeepCallback(EvCallbackProc, ref g_hGC);
         }
 
         void g_Dispose()

@@ -359,12 +359,12 @@ namespace TMClientAccess
         case 1:
           // Codes 1046 and 1047 both report a connection state, fixed at 255 and 65535
           // respectively. Handlers tell the two codes apart only by that value.
-          ConnectionStateArgs args1 = new ConnectionStateArgs((uint) byte.MaxValue);
+          ConnectionStateArgs args1 = new ConnectionStateArgs((int) byte.MaxValue);
           CtiLogin mThis1 = CtiLogin.m_This;
           mThis1.raise_OnConnectionState((object) mThis1, args1);
           break;
         case 2:
-          ConnectionStateArgs args2 = new ConnectionStateArgs((uint) ushort.MaxValue);
+          ConnectionStateArgs args2 = new ConnectionStateArgs((int) ushort.MaxValue);
           CtiLogin mThis2 = CtiLogin.m_This;
           mThis2.raise_OnConnectionState((object) mThis2, args2);
           break;

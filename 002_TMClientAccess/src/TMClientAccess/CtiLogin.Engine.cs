@@ -1,0 +1,133 @@
+using System;
+using TMClientAccessArgs;
+
+
+#nullable disable
+namespace TMClientAccess
+{
+  /// <summary>
+  /// The part of CtiLogin that reaches the client engine: the registration of the callback, the
+  /// settings and the network messages that the engine received from the server.
+  /// </summary>
+  public partial class CtiLogin
+  {
+    // identifiers of CtiLogin's network messages, in their first 32-bit slot
+    private const int LOGIN_MESSAGE = 0x1001;
+    private const int CLIENTCLOSE_MESSAGE = 0x1002;
+    private const int LICENSEINFO_MESSAGE = 0x1003;
+    private const int LOCALEINFO_MESSAGE = 0x1004;
+
+    // offsets into the network message, counted in 32 bit values
+    private const int OFFSET_DWIDENTIFIER = 0;
+    private const int OFFSET_BSUCCESS = 1;
+    private const int OFFSET_NMINUTES = 1;
+    private const int OFFSET_NINTERNLENGTH = 1;
+    private const int OFFSET_NCOUNTRY = 2;
+    /// <summary>
+    /// Strings are null-terminated ANSI text at byte offset slot * sizeof(int): 32 and 96.
+    /// </summary>
+    private const int OFFSET_SZMESSAGE = 8;
+    private const int OFFSET_SZCITY = 8;
+    private const int OFFSET_SZPBX = 24;
+
+    /// <summary>
+    /// The static callback finds its instance through m_This, so the newest CtiLogin hears the
+    /// client engine's messages.
+    /// </summary>
+    public CtiLogin()
+    {
+      CtiLogin.m_This = this;
+      Module1.g_pCBCtiLogin = Module1.KeepCallback(new DelMessageCallbackProc(CtiLogin.EvCallbackProc), ref this.m_hGC);
+      GC.KeepAlive((object) this);
+    }
+
+    private uint GetOptions() => Module1.GetNumber("Options");
+
+    private string GetIniFileName() => Module1.GetText("IniFileName");
+
+    private string GetOwnerNumber() => Module1.GetText("OwnerNumber");
+
+    private void SetOwnerNumber(string A_0) => Module1.SetText("OwnerNumber", A_0);
+
+    private string GetOwnerName() => Module1.GetText("OwnerName");
+
+    private void SetOwnerName(string A_0) => Module1.SetText("OwnerName", A_0);
+
+    private string GetServerName() => Module1.GetText("ServerName");
+
+    private void SetServerName(string A_0) => Module1.SetText("ServerName", A_0);
+
+    private uint GetPortNumber() => Module1.GetNumber("PortNumber");
+
+    private void SetPortNumber(uint A_0) => Module1.SetNumber("PortNumber", A_0);
+
+    private bool IsClientActive() => Module1.GetFlag("ClientActive");
+
+    private uint GetClientCount() => Module1.GetNumber("ClientCount");
+
+    private string GetStartAppPath() => Module1.GetText("StartAppPath");
+
+    private string GetStartAppParam() => Module1.GetText("StartAppParam");
+
+    private bool GetShowIcon() => Module1.GetFlag("ShowIcon");
+
+    private void SetShowIcon(bool A_0) => Module1.SetFlag("ShowIcon", A_0);
+
+    private bool GetAutoConnect() => Module1.GetFlag("AutoConnect");
+
+    private void SetAutoConnect(bool A_0) => Module1.SetFlag("AutoConnect", A_0);
+
+    private bool GetAssistedTelephony() => Module1.GetFlag("AssistedTelephony");
+
+    private void SetAssistedTelephony(bool A_0) => Module1.SetFlag("AssistedTelephony", A_0);
+
+    private bool GetShowMenu() => Module1.GetFlag("ShowMenu");
+
+    private void SetShowMenu(bool A_0) => Module1.SetFlag("ShowMenu", A_0);
+
+    private bool GetAutoLogin() => Module1.GetFlag("AutoLogin");
+
+    private void SetAutoLogin(bool A_0) => Module1.SetFlag("AutoLogin", A_0);
+
+    private bool GetHotKey() => Module1.GetFlag("HotKey");
+
+    private void SetHotKey(bool A_0) => Module1.SetFlag("HotKey", A_0);
+
+    private bool GetPhoneIcon() => Module1.GetFlag("PhoneIcon");
+
+    private void SetPhoneIcon(bool A_0) => Module1.SetFlag("PhoneIcon", A_0);
+
+    private bool GetCheckConnection() => Module1.GetFlag("CheckConnection");
+
+    private void SetCheckConnection(bool A_0) => Module1.SetFlag("CheckConnection", A_0);
+
+    private bool GetAutoAnswer() => Module1.GetFlag("AutoAnswer");
+
+    private void SetAutoAnswer(bool A_0) => Module1.SetFlag("AutoAnswer", A_0);
+
+    /// <summary>
+    /// Raises the event of a network message that the client engine received from the server;
+    /// lParam is its address. Messages that are not CtiLogin's are ignored.
+    /// </summary>
+    private static unsafe void TranslateNetworkMessage(long lParam)
+    {
+      int* message = (int*) lParam;
+      CtiLogin mThis = CtiLogin.m_This;
+      switch (message[OFFSET_DWIDENTIFIER])
+      {
+        case LOGIN_MESSAGE:
+          mThis.raise_OnLogin((object) mThis, new LoginArgs(message[OFFSET_BSUCCESS] != 0));
+          break;
+        case CLIENTCLOSE_MESSAGE:
+          mThis.raise_OnClientClose((object) mThis, new ClientCloseArgs(message[OFFSET_NMINUTES]));
+          break;
+        case LICENSEINFO_MESSAGE:
+          mThis.raise_OnLicenseInfo((object) mThis, new LicenseInfoArgs(Module1.GetMessageString(lParam, OFFSET_SZMESSAGE)));
+          break;
+        case LOCALEINFO_MESSAGE:
+          mThis.raise_OnLocaleInfo((object) mThis, new LocaleInfoArgs(message[OFFSET_NINTERNLENGTH], message[OFFSET_NCOUNTRY], Module1.GetMessageString(lParam, OFFSET_SZCITY), Module1.GetMessageString(lParam, OFFSET_SZPBX)));
+          break;
+      }
+    }
+  }
+}
