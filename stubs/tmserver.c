@@ -1,5 +1,5 @@
 /*
- * Stand-in for the TM server (its native library TAPIMaster), the server that drives the phone
+ * Stand-in for the TM server (its native library TMServer), the server that drives the phone
  * system and that these machines lack. TMServerAccess reaches it as it would the real one.
  *
  * - CTI_GetLicenseCount and CTI_GetTMServiceStatus answer from the environment variables

@@ -10,7 +10,7 @@ using Xunit;
 /// <summary>Drives the native stand-ins of stubs/.</summary>
 internal static class Native
 {
-	[DllImport("TAPIMaster")]
+	[DllImport("TMServer")]
 	internal static extern void tmstub_deliver(string text);
 
 	[DllImport("TMClientEngine")]

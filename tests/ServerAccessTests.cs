@@ -138,8 +138,11 @@ public class ServerAccessTests
 	{
 		Recorder recorder = new Recorder();
 		Telephony telephony = Subscribed(new Telephony(), recorder);
+		PBXInfo pbxInfo = new PBXInfo();
+		pbxInfo.OnLoginData += recorder.Record;
 		telephony.Dispose();
-		Native.tmstub_deliver("0x30002 2=4 3=17 @16=201");
+		pbxInfo.Dispose();
+		Native.tmstub_deliver("0x30002 2=4 3=17 @16=201\n0x12019 2=0 @16=778 @32=Lea");
 		Assert.Empty(recorder.Events);
 	}
 

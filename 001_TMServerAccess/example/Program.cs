@@ -11,7 +11,7 @@ using TMServerAccess;
 internal static class Program
 {
 	/// <summary>the TM server stand-in of stubs/ delivers the notifications written in text</summary>
-	[DllImport("TAPIMaster")]
+	[DllImport("TMServer")]
 	private static extern void tmstub_deliver(string text);
 
 	private static int Main(string[] args)

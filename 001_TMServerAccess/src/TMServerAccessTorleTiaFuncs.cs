@@ -21,7 +21,7 @@ internal static unsafe class TMServerAccessTorleTiaFuncs
 	#region Class specific constants
 
 	/// <summary>native library of the TM server</summary>
-	private const string TMSERVER = "TAPIMaster";
+	private const string TMSERVER = "TMServer";
 
 	#endregion
 

@@ -197,7 +197,7 @@ namespace TMServerAccess
         #region ConstructionDestruction
 
         /// <summary>
-        /// the TAPIMaster ServerAccess library constructor
+        /// the ServerAccess library constructor
         /// </summary>
         public unsafe Telephony()
         {
@@ -469,7 +469,7 @@ namespace TMServerAccess
         #region ConstructionDestruction
 
         /// <summary>
-        /// the TAPIMaster ServerAccess library constructor
+        /// the ServerAccess library constructor
         /// </summary>
         public unsafe ClientCom()
         {
@@ -569,7 +569,7 @@ namespace TMServerAccess
         #region ConstructionDestruction
 
         /// <summary>
-        /// the TAPIMaster ServerAccess library constructor
+        /// the ServerAccess library constructor
         /// </summary>
         public unsafe CtiConvert()
         {
@@ -688,6 +688,9 @@ namespace TMServerAccess
 
         void g_Dispose()
         {
+            // The login callback slot is zeroed before the handle is freed, as in the other classes.
+            TMServerAccessTorleTiaFuncs.g_pCBPBXInfo = 0;
+            g_hGC.Free();
         }
         #endregion
 
