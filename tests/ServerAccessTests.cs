@@ -146,6 +146,26 @@ public class ServerAccessTests
 		Assert.Empty(recorder.Events);
 	}
 
+	[Fact]
+	public void SecondDisposeLeavesTheNewerInstanceListening()
+	{
+		Recorder recorder = new Recorder();
+		Telephony telephony = new Telephony();
+		PBXInfo pbxInfo = new PBXInfo();
+		telephony.Dispose();
+		pbxInfo.Dispose();
+		using (Telephony newer = Subscribed(new Telephony(), recorder))
+		using (PBXInfo newerPbxInfo = new PBXInfo())
+		{
+			newerPbxInfo.OnLoginData += recorder.Record;
+			telephony.Dispose();
+			pbxInfo.Dispose();
+			Native.tmstub_deliver("0x30002 2=4 3=17 @16=201\n0x12019 2=0 @16=778 @32=Lea");
+		}
+		Assert.Equal(new[] { "CallStateArgs: strDevice=201, dwState=4, dwCallID=17", "LoginDataArgs: strDevice=778, strName=Lea, bLogin=False" },
+			recorder.Events);
+	}
+
 	[Theory]
 	[InlineData(6, true, true)]
 	[InlineData(4, false, true)]

@@ -17,6 +17,8 @@ namespace TMServerAccess
         /// </summary>
         private void ReleaseCallbackHandle()
         {
+            if (!m_hGC.IsAllocated)
+                return;     // disposed already; the slot may now hold a newer instance's callback
             Module1.g_pCBCtiConvert = 0;
             m_hGC.Free();
         }

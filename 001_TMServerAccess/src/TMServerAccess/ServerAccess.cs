@@ -207,6 +207,8 @@ namespace TMServerAccess
 
         void g_Dispose()
         {
+            if (!g_hGC.IsAllocated)
+                return;     // disposed already; the slot may now hold a newer instance's callback
             // The stored callback pointer is zeroed before the handle is released, so that slot
             // never refers to a callback whose handle has already been freed.
             TMServerAccessTorleTiaFuncs.g_pCBTelephony = 0;
@@ -479,6 +481,8 @@ namespace TMServerAccess
 
         void g_Dispose()
         {
+            if (!g_hGC.IsAllocated)
+                return;     // disposed already; the slot may now hold a newer instance's callback
             // As in Telephony, the client-communication callback slot is cleared first and the
             // handle is freed afterwards.
             TMServerAccessTorleTiaFuncs.g_pCBClientCom = 0;
@@ -579,6 +583,8 @@ namespace TMServerAccess
 
         void g_Dispose()
         {
+            if (!g_hGC.IsAllocated)
+                return;     // disposed already; the slot may now hold a newer instance's callback
             // The conversion callback slot is zeroed before the handle is freed, the same order
             // used by the other classes.
             TMServerAccessTorleTiaFuncs.g_pCBCtiConvert = 0;
@@ -688,6 +694,8 @@ namespace TMServerAccess
 
         void g_Dispose()
         {
+            if (!g_hGC.IsAllocated)
+                return;     // disposed already; the slot may now hold a newer instance's callback
             // The login callback slot is zeroed before the handle is freed, as in the other classes.
             TMServerAccessTorleTiaFuncs.g_pCBPBXInfo = 0;
             g_hGC.Free();
@@ -863,6 +871,7 @@ namespace msclr.interop
 		private unsafe void Release()
 		{
 			TMServerAccessTorleTiaFuncs.FreeNative((void*)_ptr);
+			_ptr = null;
 		}
 
 		/// <summary>
@@ -876,6 +885,7 @@ namespace msclr.interop
 			if (disposing)
 			{
 				TMServerAccessTorleTiaFuncs.FreeNative((void*)_ptr);
+				_ptr = null;
 			}
 			else
 			{
@@ -911,6 +921,7 @@ namespace msclr.interop
 			if (_ip != IntPtr.Zero)
 			{
 				Marshal.FreeHGlobal(_ip);
+				_ip = IntPtr.Zero;
 			}
 		}
 

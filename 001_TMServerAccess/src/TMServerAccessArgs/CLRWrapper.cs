@@ -318,9 +318,9 @@ namespace TMServerAccess
         /// </summary>
         private void ReleaseCallbackHandle()
         {
+            if (!m_hGC.IsAllocated)
+                return;     // disposed already; the slot may now hold a newer instance's callback
             Module1.g_pCBTelephony = 0;
-            // Free throws if the handle was never allocated or was freed already, so Dispose must
-            // run only once.
             m_hGC.Free();
         }
 

@@ -24,11 +24,13 @@ namespace TMClientAccess
     /// <summary>
     /// Clears the pointer held by the unmanaged side before the handle is freed. This ordering
     /// means the pointer is gone by the time the handle that kept this object reachable is
-    /// released. GCHandle.Free throws InvalidOperationException on a handle that is not allocated,
-    /// so this must run only once per allocation.
+    /// released. A second call finds the handle freed already and leaves the pointer, which may
+    /// belong to a newer instance, alone.
     /// </summary>
     private void FreeGCHandles()
     {
+      if (!this.m_hGC.IsAllocated)
+        return;
       Module1.g_pCBCtiLogin = 0;
       this.m_hGC.Free();
       // Keeps the object alive until the free has completed.

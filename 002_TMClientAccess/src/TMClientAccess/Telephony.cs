@@ -10,12 +10,11 @@ namespace TMClientAccess
     {
         /// <summary>
         /// Clears the static callback pointer before freeing the handle, so the native side stops
-        /// seeing this instance before its pinning handle goes away. m_hGC.Free throws
-        /// InvalidOperationException if the handle was never allocated or was already freed, so a
-        /// second disposal reaches this call again and throws.
+        /// seeing this instance before its pinning handle goes away. A second disposal finds the
+        /// handle freed already and leaves the pointer, which may belong to a newer instance, alone.
         /// </summary>
         private unsafe void Cleanup()
-        {Module1.g_pCBTelephony = 0L;m_hGC.Free();GC.KeepAlive(this);}
+        {if (!m_hGC.IsAllocated) return;Module1.g_pCBTelephony = 0L;m_hGC.Free();GC.KeepAlive(this);}
         
         private EventHandler<CallStateArgs> m_OnCallState;
 

@@ -62,13 +62,14 @@ namespace msclr.interop
         }
 
         /// <summary>
-        /// _ip is not reset after freeing, so a second call would free the same block again.
+        /// _ip is reset after freeing, so a second call frees nothing.
         /// </summary>
         private void FreeNative()
         {
             if (_ip != IntPtr.Zero)
             {
                 Marshal.FreeHGlobal(_ip);
+                _ip = IntPtr.Zero;
             }
         }
 
@@ -102,12 +103,14 @@ namespace msclr.interop
         unsafe void DisposeManaged()
         {
             Module1.hw((void*)_ptr);
+            _ptr = null;
             GC.KeepAlive(this);
         }
 
         unsafe void FreeNative()
         {
             Module1.hw((void*)_ptr);
+            _ptr = null;
             GC.KeepAlive(this);
         }
 

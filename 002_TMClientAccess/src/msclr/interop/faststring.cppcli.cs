@@ -27,12 +27,14 @@ namespace msclr.interop
 		private unsafe void CleanUp()
 		{
 			Module1.ahh(_ptr);
+			_ptr = null;
 			GC.KeepAlive(this);
 		}
 
 		private unsafe void FreeBuffer()
 		{
 			Module1.ahh(_ptr);
+			_ptr = null;
 			GC.KeepAlive(this);
 		}
 
@@ -44,6 +46,7 @@ namespace msclr.interop
 			if (A_0)
 			{
 				Module1.ahh(_ptr);
+				_ptr = null;
 				GC.KeepAlive(this);
 				return;
 			}
@@ -86,6 +89,7 @@ namespace msclr.interop
 			if (_ip != IntPtr.Zero)
 			{
 				Marshal.FreeHGlobal(_ip);
+				_ip = IntPtr.Zero;
 			}
 			GC.KeepAlive(this);
 		}
