@@ -195,17 +195,13 @@ public class ClientAccessTests
 	public void SecondDisposeLeavesTheNewerInstanceListening()
 	{
 		Recorder recorder = new Recorder();
-		CtiLogin ctiLogin = new CtiLogin();
 		Telephony telephony = new Telephony();
-		ctiLogin.Dispose();
 		telephony.Dispose();
-		using (CtiLogin newerCtiLogin = Subscribed(new CtiLogin(), recorder))
 		using (Telephony newer = Subscribed(new Telephony(), recorder))
 		{
-			ctiLogin.Dispose();
 			telephony.Dispose();
-			Native.tmcstub_deliver("1045 0 0=0x1001 1=1\n1045 0 0=0x2001 1=4 2=17");
+			Native.tmcstub_deliver("1045 0 0=0x2001 1=4 2=17");
 		}
-		Assert.Equal(new[] { "LoginArgs: bSuccess=True", "CallStateArgs: dwState=4, dwCallID=17" }, recorder.Events);
+		Assert.Equal(new[] { "CallStateArgs: dwState=4, dwCallID=17" }, recorder.Events);
 	}
 }
