@@ -24,13 +24,13 @@ namespace TMServerAccess
         }
 
         public virtual event EventHandler<TMServerAccessArgs.UserToDatabaseArgs> OnUserToDatabase;
-        protected virtual void raise_OnUserToDatabase(object value0, TMServerAccessArgs.UserToDatabaseArgs value1)
+        protected virtual void raise_OnUserToDatabase(object sender, TMServerAccessArgs.UserToDatabaseArgs e)
         {
             // The local copy guards against a concurrent unsubscribe.
             EventHandler<TMServerAccessArgs.UserToDatabaseArgs> Handler = OnUserToDatabase;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 

@@ -82,13 +82,13 @@ namespace TMServerAccess
 
 
         public virtual event EventHandler<TMServerAccessArgs.LoginDataArgs> OnLoginData;
-        protected virtual void raise_OnLoginData(object value0, TMServerAccessArgs.LoginDataArgs value1)
+        protected virtual void raise_OnLoginData(object sender, TMServerAccessArgs.LoginDataArgs e)
         {
             // Copying to a local stops a concurrent unsubscribe from nulling the field mid-call.
             EventHandler<TMServerAccessArgs.LoginDataArgs> Handler = OnLoginData;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 

@@ -128,7 +128,7 @@ namespace TMServerAccess
 		public virtual event EventHandler<ForwardingStateArgs> OnForwardingState;
 
 		/// <summary>raises the OnProtocolData event</summary>
-		protected virtual void raise_OnProtocolData(object value0, ProtocolDataArgs value1)
+		protected virtual void raise_OnProtocolData(object sender, ProtocolDataArgs e)
 		{
 			// The delegate is copied to a local first, so a handler removed on another thread
 			// between the null check and the call cannot cause a null dereference. With no
@@ -138,57 +138,57 @@ namespace TMServerAccess
 			{
 				// Subscribers run synchronously on the thread that delivered the native callback,
 				// and the callback does not return until they finish.
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
 		/// <summary>raises the OnIdentity event</summary>
-		protected virtual void raise_OnIdentity(object value0, IdentityArgs value1)
+		protected virtual void raise_OnIdentity(object sender, IdentityArgs e)
 		{
 			EventHandler<IdentityArgs> handler = OnIdentity;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
 		/// <summary>raises the OnCallNumber event</summary>
-		protected virtual void raise_OnCallNumber(object value0, CallNumberArgs value1)
+		protected virtual void raise_OnCallNumber(object sender, CallNumberArgs e)
 		{
 			EventHandler<CallNumberArgs> handler = OnCallNumber;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
 		/// <summary>raises the OnCallState event</summary>
-		protected virtual void raise_OnCallState(object value0, CallStateArgs value1)
+		protected virtual void raise_OnCallState(object sender, CallStateArgs e)
 		{
 			EventHandler<CallStateArgs> handler = OnCallState;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
 		/// <summary>raises the OnNewCall event</summary>
-		protected virtual void raise_OnNewCall(object value0, NewCallArgs value1)
+		protected virtual void raise_OnNewCall(object sender, NewCallArgs e)
 		{
 			EventHandler<NewCallArgs> handler = OnNewCall;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
 		/// <summary>raises the OnForwardingState event</summary>
-		protected virtual void raise_OnForwardingState(object value0, ForwardingStateArgs value1)
+		protected virtual void raise_OnForwardingState(object sender, ForwardingStateArgs e)
 		{
 			EventHandler<ForwardingStateArgs> handler = OnForwardingState;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
@@ -457,12 +457,12 @@ namespace TMServerAccess
 		public virtual event EventHandler<UserToDatabaseArgs> OnUserToDatabase;
 
 		/// <summary>raises the OnUserToDatabase event</summary>
-		protected virtual void raise_OnUserToDatabase(object value0, UserToDatabaseArgs value1)
+		protected virtual void raise_OnUserToDatabase(object sender, UserToDatabaseArgs e)
 		{
 			EventHandler<UserToDatabaseArgs> handler = OnUserToDatabase;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 
@@ -668,12 +668,12 @@ namespace TMServerAccess
 		public virtual event EventHandler<LoginDataArgs> OnLoginData;
 
 		/// <summary>raises the OnLoginData event</summary>
-		protected virtual void raise_OnLoginData(object value0, LoginDataArgs value1)
+		protected virtual void raise_OnLoginData(object sender, LoginDataArgs e)
 		{
 			EventHandler<LoginDataArgs> handler = OnLoginData;
 			if (handler != null)
 			{
-				handler(value0, value1);
+				handler(sender, e);
 			}
 		}
 

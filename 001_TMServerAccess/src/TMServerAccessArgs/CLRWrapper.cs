@@ -342,64 +342,64 @@ namespace TMServerAccess
         }
 
         public virtual event EventHandler<TMServerAccessArgs.ProtocolDataArgs> OnProtocolData;
-        protected virtual void raise_OnProtocolData(object value0, TMServerAccessArgs.ProtocolDataArgs value1)
+        protected virtual void raise_OnProtocolData(object sender, TMServerAccessArgs.ProtocolDataArgs e)
         {
             // The handler is copied to a local first so an unsubscribe on another thread between
             // the check and the call cannot cause a null invocation.
             EventHandler<TMServerAccessArgs.ProtocolDataArgs> Handler = OnProtocolData;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 
         public virtual event EventHandler<TMServerAccessArgs.IdentityArgs> OnIdentity;
-        protected virtual void raise_OnIdentity(object value0, TMServerAccessArgs.IdentityArgs value1)
+        protected virtual void raise_OnIdentity(object sender, TMServerAccessArgs.IdentityArgs e)
         {
             EventHandler<TMServerAccessArgs.IdentityArgs> Handler = OnIdentity;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 
         public virtual event EventHandler<TMServerAccessArgs.CallNumberArgs> OnCallNumber;
-        protected virtual void raise_OnCallNumber(object value0, TMServerAccessArgs.CallNumberArgs value1)
+        protected virtual void raise_OnCallNumber(object sender, TMServerAccessArgs.CallNumberArgs e)
         {
             EventHandler<TMServerAccessArgs.CallNumberArgs> Handler = OnCallNumber;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 
         public virtual event EventHandler<TMServerAccessArgs.CallStateArgs> OnCallState;
-        protected virtual void raise_OnCallState(object value0, TMServerAccessArgs.CallStateArgs value1)
+        protected virtual void raise_OnCallState(object sender, TMServerAccessArgs.CallStateArgs e)
         {
             EventHandler<TMServerAccessArgs.CallStateArgs> Handler = OnCallState;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 
         public virtual event EventHandler<TMServerAccessArgs.NewCallArgs> OnNewCall;
-        protected virtual void raise_OnNewCall(object value0, TMServerAccessArgs.NewCallArgs value1)
+        protected virtual void raise_OnNewCall(object sender, TMServerAccessArgs.NewCallArgs e)
         {
             EventHandler<TMServerAccessArgs.NewCallArgs> Handler = OnNewCall;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 
         public virtual event EventHandler<TMServerAccessArgs.ForwardingStateArgs> OnForwardingState;
-        protected virtual void raise_OnForwardingState(object value0, TMServerAccessArgs.ForwardingStateArgs value1)
+        protected virtual void raise_OnForwardingState(object sender, TMServerAccessArgs.ForwardingStateArgs e)
         {
             EventHandler<TMServerAccessArgs.ForwardingStateArgs> Handler = OnForwardingState;
             if (Handler != null)
             {
-                Handler(value0, value1);
+                Handler(sender, e);
             }
         }
 

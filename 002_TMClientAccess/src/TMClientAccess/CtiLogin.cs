@@ -160,12 +160,12 @@ namespace TMClientAccess
     /// field between the check and the call. With no subscribers the event is silently skipped.
     /// </summary>
     [SpecialName]
-    protected virtual void raise_OnConnectionState(object value0, ConnectionStateArgs value1)
+    protected virtual void raise_OnConnectionState(object sender, ConnectionStateArgs e)
     {
       EventHandler<ConnectionStateArgs> connectionState = this._OnConnectionState;
       if (connectionState == null)
         return;
-      connectionState((object) value0, value1);
+      connectionState((object) sender, e);
     }
 
     public virtual event EventHandler<MenuCommandArgs> OnMenuCommand
@@ -185,12 +185,12 @@ namespace TMClientAccess
     }
 
     [SpecialName]
-    protected virtual void raise_OnMenuCommand(object value0, MenuCommandArgs value1)
+    protected virtual void raise_OnMenuCommand(object sender, MenuCommandArgs e)
     {
       EventHandler<MenuCommandArgs> onMenuCommand = this._OnMenuCommand;
       if (onMenuCommand == null)
         return;
-      onMenuCommand((object) value0, value1);
+      onMenuCommand((object) sender, e);
     }
 
     public virtual event EventHandler<ShowPhoneListArgs> OnShowPhoneList
@@ -210,12 +210,12 @@ namespace TMClientAccess
     }
 
     [SpecialName]
-    protected virtual void raise_OnShowPhoneList(object value0, ShowPhoneListArgs value1)
+    protected virtual void raise_OnShowPhoneList(object sender, ShowPhoneListArgs e)
     {
       EventHandler<ShowPhoneListArgs> showPhoneList = this._OnShowPhoneList;
       if (showPhoneList == null)
         return;
-      showPhoneList((object) value0, value1);
+      showPhoneList((object) sender, e);
     }
 
     public virtual event EventHandler<RaiseClientArgs> OnRaiseClient
@@ -235,12 +235,12 @@ namespace TMClientAccess
     }
 
     [SpecialName]
-    protected virtual void raise_OnRaiseClient(object value0, RaiseClientArgs value1)
+    protected virtual void raise_OnRaiseClient(object sender, RaiseClientArgs e)
     {
       EventHandler<RaiseClientArgs> onRaiseClient = this._OnRaiseClient;
       if (onRaiseClient == null)
         return;
-      onRaiseClient((object) value0, value1);
+      onRaiseClient((object) sender, e);
     }
 
     public virtual event EventHandler<LoginArgs> OnLogin
@@ -260,12 +260,12 @@ namespace TMClientAccess
     }
 
     [SpecialName]
-    protected virtual void raise_OnLogin(object value0, LoginArgs value1)
+    protected virtual void raise_OnLogin(object sender, LoginArgs e)
     {
       EventHandler<LoginArgs> onLogin = this._OnLogin;
       if (onLogin == null)
         return;
-      onLogin((object) value0, value1);
+      onLogin((object) sender, e);
     }
 
     public virtual event EventHandler<ClientCloseArgs> OnClientClose
@@ -285,12 +285,12 @@ namespace TMClientAccess
     }
 
     [SpecialName]
-    protected virtual void raise_OnClientClose(object value0, ClientCloseArgs value1)
+    protected virtual void raise_OnClientClose(object sender, ClientCloseArgs e)
     {
       EventHandler<ClientCloseArgs> onClientClose = this._OnClientClose;
       if (onClientClose == null)
         return;
-      onClientClose((object) value0, value1);
+      onClientClose((object) sender, e);
     }
 
     public virtual event EventHandler<LicenseInfoArgs> OnLicenseInfo
@@ -310,12 +310,12 @@ namespace TMClientAccess
     }
 
     [SpecialName]
-    protected virtual void raise_OnLicenseInfo(object value0, LicenseInfoArgs value1)
+    protected virtual void raise_OnLicenseInfo(object sender, LicenseInfoArgs e)
     {
       EventHandler<LicenseInfoArgs> onLicenseInfo = this._OnLicenseInfo;
       if (onLicenseInfo == null)
         return;
-      onLicenseInfo((object) value0, value1);
+      onLicenseInfo((object) sender, e);
     }
 
     public virtual event EventHandler<LocaleInfoArgs> OnLocaleInfo
@@ -335,12 +335,12 @@ namespace TMClientAccess
     }
 
     [SpecialName]
-    protected virtual void raise_OnLocaleInfo(object value0, LocaleInfoArgs value1)
+    protected virtual void raise_OnLocaleInfo(object sender, LocaleInfoArgs e)
     {
       EventHandler<LocaleInfoArgs> onLocaleInfo = this._OnLocaleInfo;
       if (onLocaleInfo == null)
         return;
-      onLocaleInfo((object) value0, value1);
+      onLocaleInfo((object) sender, e);
     }
 
     /// <summary>

@@ -180,8 +180,8 @@ namespace TMClientAccess
         /// raising may still receive this one event.
         /// </summary>
         [SpecialName]
-        protected virtual void raise_OnCallState(object value0, CallStateArgs value1)
-        {var b=m_OnCallState;if(b!=null){b((object)value0, value1);}}
+        protected virtual void raise_OnCallState(object sender, CallStateArgs e)
+        {var b=m_OnCallState;if(b!=null){b((object)sender, e);}}
         
         public virtual event EventHandler<CallNumberArgs> OnCallNumber
         {
@@ -194,8 +194,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnCallNumber(object value0, CallNumberArgs value1)
-        {var b=m_OnCallNumber;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnCallNumber(object sender, CallNumberArgs e)
+        {var b=m_OnCallNumber;if(b!= null){b((object)sender, e);}}
         
         public virtual event EventHandler<ProtocolDataArgs> OnProtocolData
         {
@@ -208,8 +208,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnProtocolData(object value0, ProtocolDataArgs value1)
-        {var b=m_OnProtocolData;if(b!=null){b((object)value0, value1);}}
+        protected virtual void raise_OnProtocolData(object sender, ProtocolDataArgs e)
+        {var b=m_OnProtocolData;if(b!=null){b((object)sender, e);}}
         
         public virtual event EventHandler<GroupMemberArgs> OnGroupMember
         {
@@ -222,8 +222,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnGroupMember(object value0, GroupMemberArgs value1)
-        {var b=m_OnGroupMember;if(b!=null){b((object)value0, value1);}}
+        protected virtual void raise_OnGroupMember(object sender, GroupMemberArgs e)
+        {var b=m_OnGroupMember;if(b!=null){b((object)sender, e);}}
         
         public virtual event EventHandler<SendUserStateArgs> OnSendUserState
         {
@@ -236,8 +236,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnSendUserState(object value0, SendUserStateArgs value1)
-        {var b=m_OnSendUserState;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnSendUserState(object sender, SendUserStateArgs e)
+        {var b=m_OnSendUserState;if(b!= null){b((object)sender, e);}}
         
         public virtual event EventHandler<SendAddressArgs> OnSendAddress
         {
@@ -250,8 +250,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnSendAddress(object value0, SendAddressArgs value1)
-        {var b=m_OnSendAddress;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnSendAddress(object sender, SendAddressArgs e)
+        {var b=m_OnSendAddress;if(b!= null){b((object)sender, e);}}
         
         public virtual event EventHandler<ObjectOfRedirectArgs> OnObjectOfRedirect
         {
@@ -264,8 +264,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnObjectOfRedirect(object value0, ObjectOfRedirectArgs value1)
-        {var b=m_OnObjectOfRedirect;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnObjectOfRedirect(object sender, ObjectOfRedirectArgs e)
+        {var b=m_OnObjectOfRedirect;if(b!= null){b((object)sender, e);}}
         
         public virtual event EventHandler<ConfNotifyArgs> OnConfNotify
         {
@@ -278,8 +278,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnConfNotify(object value0, ConfNotifyArgs value1)
-        {var b=m_OnConfNotify;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnConfNotify(object sender, ConfNotifyArgs e)
+        {var b=m_OnConfNotify;if(b!= null){b((object)sender, e);}}
         
         public virtual event EventHandler<IdentityArgs> OnIdentity
         {
@@ -292,8 +292,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnIdentity(object value0, IdentityArgs value1)
-        {var b=m_OnIdentity;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnIdentity(object sender, IdentityArgs e)
+        {var b=m_OnIdentity;if(b!= null){b((object)sender, e);}}
         
         public virtual event EventHandler<CallReminderArgs> OnCallReminder
         {
@@ -306,8 +306,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnCallReminder(object value0, CallReminderArgs value1)
-        {var b=m_OnCallReminder;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnCallReminder(object sender, CallReminderArgs e)
+        {var b=m_OnCallReminder;if(b!= null){b((object)sender, e);}}
 
         public virtual event EventHandler<ForwardingStateArgs> OnForwardingState
         {
@@ -320,8 +320,8 @@ namespace TMClientAccess
         }
 
         [SpecialName]
-        protected virtual void raise_OnForwardingState(object value0, ForwardingStateArgs value1)
-        {var b= m_OnForwardingState;if(b!=null){b((object)value0, value1);}}
+        protected virtual void raise_OnForwardingState(object sender, ForwardingStateArgs e)
+        {var b= m_OnForwardingState;if(b!=null){b((object)sender, e);}}
         
         public virtual event EventHandler<AcdCancelClientArgs> OnAcdCancelClient
         {
@@ -334,8 +334,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnAcdCancelClient(object value0, AcdCancelClientArgs value1)
-        {var b=m_OnAcdCancelClient;if(b!=null){b((object)value0, value1);}}
+        protected virtual void raise_OnAcdCancelClient(object sender, AcdCancelClientArgs e)
+        {var b=m_OnAcdCancelClient;if(b!=null){b((object)sender, e);}}
         
         public virtual event EventHandler<TransferPendInfoArgs> OnTransferPendInfo
         {
@@ -348,8 +348,8 @@ namespace TMClientAccess
         }
         
         [SpecialName]
-        protected virtual void raise_OnTransferPendInfo(object value0, TransferPendInfoArgs value1)
-        {var b=m_OnTransferPendInfo;if(b!= null){b((object)value0, value1);}}
+        protected virtual void raise_OnTransferPendInfo(object sender, TransferPendInfoArgs e)
+        {var b=m_OnTransferPendInfo;if(b!= null){b((object)sender, e);}}
 
         /// <summary>
         /// Native event entry point. Only message 1045 is acted on, and only A_2 is passed on to
