@@ -38,7 +38,7 @@ namespace TMClientAccess
     {
       CtiLogin.m_This = this;
       Module1.g_pCBCtiLogin = Module1.KeepCallback(new DelMessageCallbackProc(CtiLogin.EvCallbackProc), ref this.m_hGC);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private uint GetOptions() => Module1.GetNumber("Options");
@@ -116,16 +116,16 @@ namespace TMClientAccess
       switch (message[OFFSET_DWIDENTIFIER])
       {
         case LOGIN_MESSAGE:
-          mThis.raise_OnLogin((object) mThis, new LoginArgs(message[OFFSET_BSUCCESS] != 0));
+          mThis.raise_OnLogin(mThis, new LoginArgs(message[OFFSET_BSUCCESS] != 0));
           break;
         case CLIENTCLOSE_MESSAGE:
-          mThis.raise_OnClientClose((object) mThis, new ClientCloseArgs(message[OFFSET_NMINUTES]));
+          mThis.raise_OnClientClose(mThis, new ClientCloseArgs(message[OFFSET_NMINUTES]));
           break;
         case LICENSEINFO_MESSAGE:
-          mThis.raise_OnLicenseInfo((object) mThis, new LicenseInfoArgs(Module1.GetMessageString(lParam, OFFSET_SZMESSAGE)));
+          mThis.raise_OnLicenseInfo(mThis, new LicenseInfoArgs(Module1.GetMessageString(lParam, OFFSET_SZMESSAGE)));
           break;
         case LOCALEINFO_MESSAGE:
-          mThis.raise_OnLocaleInfo((object) mThis, new LocaleInfoArgs(message[OFFSET_NINTERNLENGTH], message[OFFSET_NCOUNTRY], Module1.GetMessageString(lParam, OFFSET_SZCITY), Module1.GetMessageString(lParam, OFFSET_SZPBX)));
+          mThis.raise_OnLocaleInfo(mThis, new LocaleInfoArgs(message[OFFSET_NINTERNLENGTH], message[OFFSET_NCOUNTRY], Module1.GetMessageString(lParam, OFFSET_SZCITY), Module1.GetMessageString(lParam, OFFSET_SZPBX)));
           break;
       }
     }

@@ -34,7 +34,7 @@ namespace TMClientAccess
       Module1.g_pCBCtiLogin = 0;
       this.m_hGC.Free();
       // Keeps the object alive until the free has completed.
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -143,15 +143,15 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnConnectionState = (EventHandler<ConnectionStateArgs>) Delegate.Combine((Delegate) this._OnConnectionState, (Delegate) value);
+        this._OnConnectionState = (EventHandler<ConnectionStateArgs>) Delegate.Combine(this._OnConnectionState, value);
         // Keeps the object alive until the delegate field is written.
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnConnectionState = (EventHandler<ConnectionStateArgs>) Delegate.Remove((Delegate) this._OnConnectionState, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnConnectionState = (EventHandler<ConnectionStateArgs>) Delegate.Remove(this._OnConnectionState, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -165,7 +165,7 @@ namespace TMClientAccess
       EventHandler<ConnectionStateArgs> connectionState = this._OnConnectionState;
       if (connectionState == null)
         return;
-      connectionState((object) sender, e);
+      connectionState(sender, e);
     }
 
     public virtual event EventHandler<MenuCommandArgs> OnMenuCommand
@@ -173,14 +173,14 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnMenuCommand = (EventHandler<MenuCommandArgs>) Delegate.Combine((Delegate) this._OnMenuCommand, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnMenuCommand = (EventHandler<MenuCommandArgs>) Delegate.Combine(this._OnMenuCommand, value);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnMenuCommand = (EventHandler<MenuCommandArgs>) Delegate.Remove((Delegate) this._OnMenuCommand, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnMenuCommand = (EventHandler<MenuCommandArgs>) Delegate.Remove(this._OnMenuCommand, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -190,7 +190,7 @@ namespace TMClientAccess
       EventHandler<MenuCommandArgs> onMenuCommand = this._OnMenuCommand;
       if (onMenuCommand == null)
         return;
-      onMenuCommand((object) sender, e);
+      onMenuCommand(sender, e);
     }
 
     public virtual event EventHandler<ShowPhoneListArgs> OnShowPhoneList
@@ -198,14 +198,14 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnShowPhoneList = (EventHandler<ShowPhoneListArgs>) Delegate.Combine((Delegate) this._OnShowPhoneList, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnShowPhoneList = (EventHandler<ShowPhoneListArgs>) Delegate.Combine(this._OnShowPhoneList, value);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnShowPhoneList = (EventHandler<ShowPhoneListArgs>) Delegate.Remove((Delegate) this._OnShowPhoneList, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnShowPhoneList = (EventHandler<ShowPhoneListArgs>) Delegate.Remove(this._OnShowPhoneList, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -215,7 +215,7 @@ namespace TMClientAccess
       EventHandler<ShowPhoneListArgs> showPhoneList = this._OnShowPhoneList;
       if (showPhoneList == null)
         return;
-      showPhoneList((object) sender, e);
+      showPhoneList(sender, e);
     }
 
     public virtual event EventHandler<RaiseClientArgs> OnRaiseClient
@@ -223,14 +223,14 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnRaiseClient = (EventHandler<RaiseClientArgs>) Delegate.Combine((Delegate) this._OnRaiseClient, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnRaiseClient = (EventHandler<RaiseClientArgs>) Delegate.Combine(this._OnRaiseClient, value);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnRaiseClient = (EventHandler<RaiseClientArgs>) Delegate.Remove((Delegate) this._OnRaiseClient, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnRaiseClient = (EventHandler<RaiseClientArgs>) Delegate.Remove(this._OnRaiseClient, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -240,7 +240,7 @@ namespace TMClientAccess
       EventHandler<RaiseClientArgs> onRaiseClient = this._OnRaiseClient;
       if (onRaiseClient == null)
         return;
-      onRaiseClient((object) sender, e);
+      onRaiseClient(sender, e);
     }
 
     public virtual event EventHandler<LoginArgs> OnLogin
@@ -248,14 +248,14 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnLogin = (EventHandler<LoginArgs>) Delegate.Combine((Delegate) this._OnLogin, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnLogin = (EventHandler<LoginArgs>) Delegate.Combine(this._OnLogin, value);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnLogin = (EventHandler<LoginArgs>) Delegate.Remove((Delegate) this._OnLogin, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnLogin = (EventHandler<LoginArgs>) Delegate.Remove(this._OnLogin, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -265,7 +265,7 @@ namespace TMClientAccess
       EventHandler<LoginArgs> onLogin = this._OnLogin;
       if (onLogin == null)
         return;
-      onLogin((object) sender, e);
+      onLogin(sender, e);
     }
 
     public virtual event EventHandler<ClientCloseArgs> OnClientClose
@@ -273,14 +273,14 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnClientClose = (EventHandler<ClientCloseArgs>) Delegate.Combine((Delegate) this._OnClientClose, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnClientClose = (EventHandler<ClientCloseArgs>) Delegate.Combine(this._OnClientClose, value);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnClientClose = (EventHandler<ClientCloseArgs>) Delegate.Remove((Delegate) this._OnClientClose, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnClientClose = (EventHandler<ClientCloseArgs>) Delegate.Remove(this._OnClientClose, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -290,7 +290,7 @@ namespace TMClientAccess
       EventHandler<ClientCloseArgs> onClientClose = this._OnClientClose;
       if (onClientClose == null)
         return;
-      onClientClose((object) sender, e);
+      onClientClose(sender, e);
     }
 
     public virtual event EventHandler<LicenseInfoArgs> OnLicenseInfo
@@ -298,14 +298,14 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnLicenseInfo = (EventHandler<LicenseInfoArgs>) Delegate.Combine((Delegate) this._OnLicenseInfo, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnLicenseInfo = (EventHandler<LicenseInfoArgs>) Delegate.Combine(this._OnLicenseInfo, value);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnLicenseInfo = (EventHandler<LicenseInfoArgs>) Delegate.Remove((Delegate) this._OnLicenseInfo, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnLicenseInfo = (EventHandler<LicenseInfoArgs>) Delegate.Remove(this._OnLicenseInfo, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -315,7 +315,7 @@ namespace TMClientAccess
       EventHandler<LicenseInfoArgs> onLicenseInfo = this._OnLicenseInfo;
       if (onLicenseInfo == null)
         return;
-      onLicenseInfo((object) sender, e);
+      onLicenseInfo(sender, e);
     }
 
     public virtual event EventHandler<LocaleInfoArgs> OnLocaleInfo
@@ -323,14 +323,14 @@ namespace TMClientAccess
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this._OnLocaleInfo = (EventHandler<LocaleInfoArgs>) Delegate.Combine((Delegate) this._OnLocaleInfo, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnLocaleInfo = (EventHandler<LocaleInfoArgs>) Delegate.Combine(this._OnLocaleInfo, value);
+        GC.KeepAlive(this);
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this._OnLocaleInfo = (EventHandler<LocaleInfoArgs>) Delegate.Remove((Delegate) this._OnLocaleInfo, (Delegate) value);
-        GC.KeepAlive((object) this);
+        this._OnLocaleInfo = (EventHandler<LocaleInfoArgs>) Delegate.Remove(this._OnLocaleInfo, value);
+        GC.KeepAlive(this);
       }
     }
 
@@ -340,7 +340,7 @@ namespace TMClientAccess
       EventHandler<LocaleInfoArgs> onLocaleInfo = this._OnLocaleInfo;
       if (onLocaleInfo == null)
         return;
-      onLocaleInfo((object) sender, e);
+      onLocaleInfo(sender, e);
     }
 
     /// <summary>
@@ -361,14 +361,12 @@ namespace TMClientAccess
         case 1:
           // Codes 1046 and 1047 both report a connection state, fixed at 255 and 65535
           // respectively. Handlers tell the two codes apart only by that value.
-          ConnectionStateArgs args1 = new ConnectionStateArgs((int) byte.MaxValue);
           CtiLogin mThis1 = CtiLogin.m_This;
-          mThis1.raise_OnConnectionState((object) mThis1, args1);
+          mThis1.raise_OnConnectionState(mThis1, new ConnectionStateArgs(byte.MaxValue));
           break;
         case 2:
-          ConnectionStateArgs args2 = new ConnectionStateArgs((int) ushort.MaxValue);
           CtiLogin mThis2 = CtiLogin.m_This;
-          mThis2.raise_OnConnectionState((object) mThis2, args2);
+          mThis2.raise_OnConnectionState(mThis2, new ConnectionStateArgs(ushort.MaxValue));
           break;
         // Codes 1048 through 1054 are received but deliberately produce no event.
         case 3:
@@ -382,21 +380,19 @@ namespace TMClientAccess
         case 10:
           CtiLogin mThis3 = CtiLogin.m_This;
           // The cast keeps only the low 32 bits of A_1 as the menu command id.
-          mThis3.raise_OnMenuCommand((object) mThis3, new MenuCommandArgs((uint) A_1));
+          mThis3.raise_OnMenuCommand(mThis3, new MenuCommandArgs((uint) A_1));
           break;
         case 11:
           // The phone list event fires only when A_2 equals 515. Any other A_2 under code 1056 is
           // dropped silently.
           if (A_2 != 515L)
             break;
-          ShowPhoneListArgs args3 = new ShowPhoneListArgs();
           CtiLogin mThis4 = CtiLogin.m_This;
-          mThis4.raise_OnShowPhoneList((object) mThis4, args3);
+          mThis4.raise_OnShowPhoneList(mThis4, new ShowPhoneListArgs());
           break;
         case 12:
-          RaiseClientArgs args4 = new RaiseClientArgs();
           CtiLogin mThis5 = CtiLogin.m_This;
-          mThis5.raise_OnRaiseClient((object) mThis5, args4);
+          mThis5.raise_OnRaiseClient(mThis5, new RaiseClientArgs());
           break;
       }
     }
@@ -431,8 +427,8 @@ namespace TMClientAccess
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }

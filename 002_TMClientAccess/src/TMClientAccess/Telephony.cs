@@ -166,12 +166,12 @@ namespace TMClientAccess
         public virtual event EventHandler<CallStateArgs> OnCallState
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnCallState = (EventHandler<CallStateArgs>)Delegate.Combine(m_OnCallState, (Delegate)value);
+            add{m_OnCallState = (EventHandler<CallStateArgs>)Delegate.Combine(m_OnCallState, value);
             // Keeps this instance reachable until the combined delegate has been stored.
-            GC.KeepAlive((object)this);}
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnCallState = (EventHandler<CallStateArgs>)Delegate.Remove(m_OnCallState, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnCallState = (EventHandler<CallStateArgs>)Delegate.Remove(m_OnCallState, value);
+            GC.KeepAlive(this);}
         }
         
         /// <summary>
@@ -181,175 +181,175 @@ namespace TMClientAccess
         /// </summary>
         [SpecialName]
         protected virtual void raise_OnCallState(object sender, CallStateArgs e)
-        {var b=m_OnCallState;if(b!=null){b((object)sender, e);}}
+        {var b=m_OnCallState;if(b!=null){b(sender, e);}}
         
         public virtual event EventHandler<CallNumberArgs> OnCallNumber
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnCallNumber = (EventHandler<CallNumberArgs>)Delegate.Combine(m_OnCallNumber, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnCallNumber = (EventHandler<CallNumberArgs>)Delegate.Combine(m_OnCallNumber, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnCallNumber = (EventHandler<CallNumberArgs>)Delegate.Remove(m_OnCallNumber, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnCallNumber = (EventHandler<CallNumberArgs>)Delegate.Remove(m_OnCallNumber, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnCallNumber(object sender, CallNumberArgs e)
-        {var b=m_OnCallNumber;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnCallNumber;if(b!= null){b(sender, e);}}
         
         public virtual event EventHandler<ProtocolDataArgs> OnProtocolData
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnProtocolData = (EventHandler<ProtocolDataArgs>)Delegate.Combine(m_OnProtocolData, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnProtocolData = (EventHandler<ProtocolDataArgs>)Delegate.Combine(m_OnProtocolData, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnProtocolData = (EventHandler<ProtocolDataArgs>)Delegate.Remove(m_OnProtocolData, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnProtocolData = (EventHandler<ProtocolDataArgs>)Delegate.Remove(m_OnProtocolData, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnProtocolData(object sender, ProtocolDataArgs e)
-        {var b=m_OnProtocolData;if(b!=null){b((object)sender, e);}}
+        {var b=m_OnProtocolData;if(b!=null){b(sender, e);}}
         
         public virtual event EventHandler<GroupMemberArgs> OnGroupMember
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnGroupMember = (EventHandler<GroupMemberArgs>)Delegate.Combine(m_OnGroupMember, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnGroupMember = (EventHandler<GroupMemberArgs>)Delegate.Combine(m_OnGroupMember, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnGroupMember = (EventHandler<GroupMemberArgs>)Delegate.Remove(m_OnGroupMember, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnGroupMember = (EventHandler<GroupMemberArgs>)Delegate.Remove(m_OnGroupMember, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnGroupMember(object sender, GroupMemberArgs e)
-        {var b=m_OnGroupMember;if(b!=null){b((object)sender, e);}}
+        {var b=m_OnGroupMember;if(b!=null){b(sender, e);}}
         
         public virtual event EventHandler<SendUserStateArgs> OnSendUserState
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnSendUserState = (EventHandler<SendUserStateArgs>)Delegate.Combine(m_OnSendUserState, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnSendUserState = (EventHandler<SendUserStateArgs>)Delegate.Combine(m_OnSendUserState, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnSendUserState = (EventHandler<SendUserStateArgs>)Delegate.Remove(m_OnSendUserState, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnSendUserState = (EventHandler<SendUserStateArgs>)Delegate.Remove(m_OnSendUserState, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnSendUserState(object sender, SendUserStateArgs e)
-        {var b=m_OnSendUserState;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnSendUserState;if(b!= null){b(sender, e);}}
         
         public virtual event EventHandler<SendAddressArgs> OnSendAddress
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnSendAddress = (EventHandler<SendAddressArgs>)Delegate.Combine(m_OnSendAddress, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnSendAddress = (EventHandler<SendAddressArgs>)Delegate.Combine(m_OnSendAddress, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnSendAddress = (EventHandler<SendAddressArgs>)Delegate.Remove(m_OnSendAddress, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnSendAddress = (EventHandler<SendAddressArgs>)Delegate.Remove(m_OnSendAddress, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnSendAddress(object sender, SendAddressArgs e)
-        {var b=m_OnSendAddress;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnSendAddress;if(b!= null){b(sender, e);}}
         
         public virtual event EventHandler<ObjectOfRedirectArgs> OnObjectOfRedirect
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnObjectOfRedirect = (EventHandler<ObjectOfRedirectArgs>)Delegate.Combine(m_OnObjectOfRedirect, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnObjectOfRedirect = (EventHandler<ObjectOfRedirectArgs>)Delegate.Combine(m_OnObjectOfRedirect, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnObjectOfRedirect = (EventHandler<ObjectOfRedirectArgs>)Delegate.Remove(m_OnObjectOfRedirect, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnObjectOfRedirect = (EventHandler<ObjectOfRedirectArgs>)Delegate.Remove(m_OnObjectOfRedirect, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnObjectOfRedirect(object sender, ObjectOfRedirectArgs e)
-        {var b=m_OnObjectOfRedirect;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnObjectOfRedirect;if(b!= null){b(sender, e);}}
         
         public virtual event EventHandler<ConfNotifyArgs> OnConfNotify
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnConfNotify = (EventHandler<ConfNotifyArgs>)Delegate.Combine(m_OnConfNotify, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnConfNotify = (EventHandler<ConfNotifyArgs>)Delegate.Combine(m_OnConfNotify, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnConfNotify = (EventHandler<ConfNotifyArgs>)Delegate.Remove(m_OnConfNotify, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnConfNotify = (EventHandler<ConfNotifyArgs>)Delegate.Remove(m_OnConfNotify, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnConfNotify(object sender, ConfNotifyArgs e)
-        {var b=m_OnConfNotify;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnConfNotify;if(b!= null){b(sender, e);}}
         
         public virtual event EventHandler<IdentityArgs> OnIdentity
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnIdentity = (EventHandler<IdentityArgs>)Delegate.Combine(m_OnIdentity, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnIdentity = (EventHandler<IdentityArgs>)Delegate.Combine(m_OnIdentity, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnIdentity = (EventHandler<IdentityArgs>)Delegate.Remove(m_OnIdentity, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnIdentity = (EventHandler<IdentityArgs>)Delegate.Remove(m_OnIdentity, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnIdentity(object sender, IdentityArgs e)
-        {var b=m_OnIdentity;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnIdentity;if(b!= null){b(sender, e);}}
         
         public virtual event EventHandler<CallReminderArgs> OnCallReminder
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnCallReminder = (EventHandler<CallReminderArgs>)Delegate.Combine(m_OnCallReminder, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnCallReminder = (EventHandler<CallReminderArgs>)Delegate.Combine(m_OnCallReminder, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnCallReminder = (EventHandler<CallReminderArgs>)Delegate.Remove(m_OnCallReminder, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnCallReminder = (EventHandler<CallReminderArgs>)Delegate.Remove(m_OnCallReminder, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnCallReminder(object sender, CallReminderArgs e)
-        {var b=m_OnCallReminder;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnCallReminder;if(b!= null){b(sender, e);}}
 
         public virtual event EventHandler<ForwardingStateArgs> OnForwardingState
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnForwardingState = (EventHandler<ForwardingStateArgs>)Delegate.Combine(m_OnForwardingState, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnForwardingState = (EventHandler<ForwardingStateArgs>)Delegate.Combine(m_OnForwardingState, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnForwardingState = (EventHandler<ForwardingStateArgs>)Delegate.Remove(m_OnForwardingState, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnForwardingState = (EventHandler<ForwardingStateArgs>)Delegate.Remove(m_OnForwardingState, value);
+            GC.KeepAlive(this);}
         }
 
         [SpecialName]
         protected virtual void raise_OnForwardingState(object sender, ForwardingStateArgs e)
-        {var b= m_OnForwardingState;if(b!=null){b((object)sender, e);}}
+        {var b= m_OnForwardingState;if(b!=null){b(sender, e);}}
         
         public virtual event EventHandler<AcdCancelClientArgs> OnAcdCancelClient
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnAcdCancelClient = (EventHandler<AcdCancelClientArgs>)Delegate.Combine(m_OnAcdCancelClient, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnAcdCancelClient = (EventHandler<AcdCancelClientArgs>)Delegate.Combine(m_OnAcdCancelClient, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnAcdCancelClient = (EventHandler<AcdCancelClientArgs>)Delegate.Remove(m_OnAcdCancelClient, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnAcdCancelClient = (EventHandler<AcdCancelClientArgs>)Delegate.Remove(m_OnAcdCancelClient, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnAcdCancelClient(object sender, AcdCancelClientArgs e)
-        {var b=m_OnAcdCancelClient;if(b!=null){b((object)sender, e);}}
+        {var b=m_OnAcdCancelClient;if(b!=null){b(sender, e);}}
         
         public virtual event EventHandler<TransferPendInfoArgs> OnTransferPendInfo
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add{m_OnTransferPendInfo = (EventHandler<TransferPendInfoArgs>)Delegate.Combine(m_OnTransferPendInfo, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            add{m_OnTransferPendInfo = (EventHandler<TransferPendInfoArgs>)Delegate.Combine(m_OnTransferPendInfo, value);
+            GC.KeepAlive(this);}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove{m_OnTransferPendInfo = (EventHandler<TransferPendInfoArgs>)Delegate.Remove(m_OnTransferPendInfo, (Delegate)value);
-            GC.KeepAlive((object)this);}
+            remove{m_OnTransferPendInfo = (EventHandler<TransferPendInfoArgs>)Delegate.Remove(m_OnTransferPendInfo, value);
+            GC.KeepAlive(this);}
         }
         
         [SpecialName]
         protected virtual void raise_OnTransferPendInfo(object sender, TransferPendInfoArgs e)
-        {var b=m_OnTransferPendInfo;if(b!= null){b((object)sender, e);}}
+        {var b=m_OnTransferPendInfo;if(b!= null){b(sender, e);}}
 
         /// <summary>
         /// Native event entry point. Only message 1045 is acted on, and only A_2 is passed on to
