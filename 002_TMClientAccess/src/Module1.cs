@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Callback of the client engine: a window message with its two parameters.
 /// </summary>
-internal delegate void DelMessageCallbackProc(uint A_0, ulong A_1, long A_2);
+internal delegate void DelMessageCallbackProc(uint uMsg, ulong wParam, long lParam);
 
 /// <summary>
 /// Module functions shared by CtiLogin and Telephony: the callback slots, the string helpers and
@@ -44,9 +44,9 @@ internal static unsafe class Module1
 	/// <summary>
 	/// Frees a native ANSI buffer.
 	/// </summary>
-	internal static void ahh(sbyte* A_0)
+	internal static void FreeNative(sbyte* pBuffer)
 	{
-		NativeMemory.Free(A_0);
+		NativeMemory.Free(pBuffer);
 	}
 
 	/// <summary>
@@ -70,7 +70,7 @@ internal static unsafe class Module1
 		}
 		finally
 		{
-			ahh(value);
+			FreeNative(value);
 		}
 	}
 
@@ -107,17 +107,17 @@ internal static unsafe class Module1
 	/// Called by the client engine for each message; hands it on to every registered callback.
 	/// </summary>
 	[UnmanagedCallersOnly]
-	private static void MessageProc(uint A_0, ulong A_1, long A_2)
+	private static void MessageProc(uint uMsg, ulong wParam, long lParam)
 	{
-		Notify(g_pCBCtiLogin, A_0, A_1, A_2);
-		Notify(g_pCBTelephony, A_0, A_1, A_2);
+		Notify(g_pCBCtiLogin, uMsg, wParam, lParam);
+		Notify(g_pCBTelephony, uMsg, wParam, lParam);
 	}
 
-	private static void Notify(long pCallback, uint A_0, ulong A_1, long A_2)
+	private static void Notify(long pCallback, uint uMsg, ulong wParam, long lParam)
 	{
 		if (pCallback != 0)
 		{
-			((delegate* unmanaged<uint, ulong, long, void>)pCallback)(A_0, A_1, A_2);
+			((delegate* unmanaged<uint, ulong, long, void>)pCallback)(uMsg, wParam, lParam);
 		}
 	}
 

@@ -47,19 +47,19 @@ namespace TMClientAccess
 
     private string GetOwnerNumber() => Module1.GetText("OwnerNumber");
 
-    private void SetOwnerNumber(string A_0) => Module1.SetText("OwnerNumber", A_0);
+    private void SetOwnerNumber(string value) => Module1.SetText("OwnerNumber", value);
 
     private string GetOwnerName() => Module1.GetText("OwnerName");
 
-    private void SetOwnerName(string A_0) => Module1.SetText("OwnerName", A_0);
+    private void SetOwnerName(string value) => Module1.SetText("OwnerName", value);
 
     private string GetServerName() => Module1.GetText("ServerName");
 
-    private void SetServerName(string A_0) => Module1.SetText("ServerName", A_0);
+    private void SetServerName(string value) => Module1.SetText("ServerName", value);
 
     private uint GetPortNumber() => Module1.GetNumber("PortNumber");
 
-    private void SetPortNumber(uint A_0) => Module1.SetNumber("PortNumber", A_0);
+    private void SetPortNumber(uint value) => Module1.SetNumber("PortNumber", value);
 
     private bool IsClientActive() => Module1.GetFlag("ClientActive");
 
@@ -71,39 +71,39 @@ namespace TMClientAccess
 
     private bool GetShowIcon() => Module1.GetFlag("ShowIcon");
 
-    private void SetShowIcon(bool A_0) => Module1.SetFlag("ShowIcon", A_0);
+    private void SetShowIcon(bool value) => Module1.SetFlag("ShowIcon", value);
 
     private bool GetAutoConnect() => Module1.GetFlag("AutoConnect");
 
-    private void SetAutoConnect(bool A_0) => Module1.SetFlag("AutoConnect", A_0);
+    private void SetAutoConnect(bool value) => Module1.SetFlag("AutoConnect", value);
 
     private bool GetAssistedTelephony() => Module1.GetFlag("AssistedTelephony");
 
-    private void SetAssistedTelephony(bool A_0) => Module1.SetFlag("AssistedTelephony", A_0);
+    private void SetAssistedTelephony(bool value) => Module1.SetFlag("AssistedTelephony", value);
 
     private bool GetShowMenu() => Module1.GetFlag("ShowMenu");
 
-    private void SetShowMenu(bool A_0) => Module1.SetFlag("ShowMenu", A_0);
+    private void SetShowMenu(bool value) => Module1.SetFlag("ShowMenu", value);
 
     private bool GetAutoLogin() => Module1.GetFlag("AutoLogin");
 
-    private void SetAutoLogin(bool A_0) => Module1.SetFlag("AutoLogin", A_0);
+    private void SetAutoLogin(bool value) => Module1.SetFlag("AutoLogin", value);
 
     private bool GetHotKey() => Module1.GetFlag("HotKey");
 
-    private void SetHotKey(bool A_0) => Module1.SetFlag("HotKey", A_0);
+    private void SetHotKey(bool value) => Module1.SetFlag("HotKey", value);
 
     private bool GetPhoneIcon() => Module1.GetFlag("PhoneIcon");
 
-    private void SetPhoneIcon(bool A_0) => Module1.SetFlag("PhoneIcon", A_0);
+    private void SetPhoneIcon(bool value) => Module1.SetFlag("PhoneIcon", value);
 
     private bool GetCheckConnection() => Module1.GetFlag("CheckConnection");
 
-    private void SetCheckConnection(bool A_0) => Module1.SetFlag("CheckConnection", A_0);
+    private void SetCheckConnection(bool value) => Module1.SetFlag("CheckConnection", value);
 
     private bool GetAutoAnswer() => Module1.GetFlag("AutoAnswer");
 
-    private void SetAutoAnswer(bool A_0) => Module1.SetFlag("AutoAnswer", A_0);
+    private void SetAutoAnswer(bool value) => Module1.SetFlag("AutoAnswer", value);
 
     /// <summary>
     /// Raises the event of a network message that the client engine received from the server;

@@ -345,18 +345,19 @@ namespace TMClientAccess
 
     /// <summary>
     /// Native callback entry point. It is static, so it reaches the instance only through m_This,
-    /// which must be set before any notification arrives. A_0 is shifted down by 1045, so case n
+    /// which must be set before any notification arrives. uMsg is shifted down by 1045, so case n
     /// handles code 1045 + n. For example, 1055 lands on case 10 (menu command) and 1057 on case 12
     /// (raise client). Codes below 1045, or above int.MaxValue once cast, go negative and match no
     /// case, so they are ignored.
     /// </summary>
-    private static void EvCallbackProc(uint A_0, ulong A_1, long A_2)
+    private static void EvCallbackProc(uint uMsg, ulong wParam, long lParam)
     {
-      switch ((int) A_0 - 1045)
+      switch ((int) uMsg - 1045)
       {
         case 0:
-          // Code 1045 passes only A_2 on to the network message translator. A_1 is not used here.
-          CtiLogin.TranslateNetworkMessage(A_2);
+          // Code 1045 passes only lParam on to the network message translator. wParam is not
+          // used here.
+          CtiLogin.TranslateNetworkMessage(lParam);
           break;
         case 1:
           // Codes 1046 and 1047 both report a connection state, fixed at 255 and 65535
@@ -379,13 +380,13 @@ namespace TMClientAccess
           break;
         case 10:
           CtiLogin mThis3 = CtiLogin.m_This;
-          // The cast keeps only the low 32 bits of A_1 as the menu command id.
-          mThis3.raise_OnMenuCommand(mThis3, new MenuCommandArgs((uint) A_1));
+          // The cast keeps only the low 32 bits of wParam as the menu command id.
+          mThis3.raise_OnMenuCommand(mThis3, new MenuCommandArgs((uint) wParam));
           break;
         case 11:
-          // The phone list event fires only when A_2 equals 515. Any other A_2 under code 1056 is
-          // dropped silently.
-          if (A_2 != 515L)
+          // The phone list event fires only when lParam equals 515. Any other lParam under code
+          // 1056 is dropped silently.
+          if (lParam != 515L)
             break;
           CtiLogin mThis4 = CtiLogin.m_This;
           mThis4.raise_OnShowPhoneList(mThis4, new ShowPhoneListArgs());
@@ -406,17 +407,17 @@ namespace TMClientAccess
     /// <summary>
     /// The value is discarded, so QuickMouseDial keeps reading false after any assignment.
     /// </summary>
-    private void SetQuickMouseDial([MarshalAs(UnmanagedType.U1)] bool A_0)
+    private void SetQuickMouseDial([MarshalAs(UnmanagedType.U1)] bool value)
     {
     }
 
     /// <summary>
-    /// Handles are released only on the explicit disposing path (A_0 true). A call with false does
-    /// nothing.
+    /// Handles are released only on the explicit disposing path (disposing is true). A call with
+    /// false does nothing.
     /// </summary>
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-      if (A_0)
+      if (disposing)
         this.FreeGCHandles();
     }
 

@@ -78,27 +78,27 @@ namespace TMClientAccess
 
         private uint GetUserCallInfo() { return Module1.GetNumber("UserCallInfo"); }
 
-        private void SetUserCallInfo(uint A_0) { Module1.SetNumber("UserCallInfo", A_0); }
+        private void SetUserCallInfo(uint value) { Module1.SetNumber("UserCallInfo", value); }
 
         private uint GetDialKey() { return Module1.GetNumber("DialKey"); }
 
-        private void SetDialKey(uint A_0) { Module1.SetNumber("DialKey", A_0); }
+        private void SetDialKey(uint value) { Module1.SetNumber("DialKey", value); }
 
         private uint GetDropKey() { return Module1.GetNumber("DropKey"); }
 
-        private void SetDropKey(uint A_0) { Module1.SetNumber("DropKey", A_0); }
+        private void SetDropKey(uint value) { Module1.SetNumber("DropKey", value); }
 
         private uint GetDialSpecialKey() { return Module1.GetNumber("DialSpecialKey"); }
 
-        private void SetDialSpecialKey(uint A_0) { Module1.SetNumber("DialSpecialKey", A_0); }
+        private void SetDialSpecialKey(uint value) { Module1.SetNumber("DialSpecialKey", value); }
 
         private uint GetDropSpecialKey() { return Module1.GetNumber("DropSpecialKey"); }
 
-        private void SetDropSpecialKey(uint A_0) { Module1.SetNumber("DropSpecialKey", A_0); }
+        private void SetDropSpecialKey(uint value) { Module1.SetNumber("DropSpecialKey", value); }
 
         private bool GetPrivateState() { return Module1.GetFlag("PrivateState"); }
 
-        private void SetPrivateState(bool A_0) { Module1.SetFlag("PrivateState", A_0); }
+        private void SetPrivateState(bool value) { Module1.SetFlag("PrivateState", value); }
 
         /// <summary>
         /// Raises the event of a network message that the client engine received from the server;

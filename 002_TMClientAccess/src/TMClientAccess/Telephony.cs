@@ -181,7 +181,7 @@ namespace TMClientAccess
         /// </summary>
         [SpecialName]
         protected virtual void raise_OnCallState(object sender, CallStateArgs e)
-        {var b=m_OnCallState;if(b!=null){b(sender, e);}}
+        {var handler=m_OnCallState;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<CallNumberArgs> OnCallNumber
         {
@@ -195,7 +195,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnCallNumber(object sender, CallNumberArgs e)
-        {var b=m_OnCallNumber;if(b!= null){b(sender, e);}}
+        {var handler=m_OnCallNumber;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<ProtocolDataArgs> OnProtocolData
         {
@@ -209,7 +209,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnProtocolData(object sender, ProtocolDataArgs e)
-        {var b=m_OnProtocolData;if(b!=null){b(sender, e);}}
+        {var handler=m_OnProtocolData;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<GroupMemberArgs> OnGroupMember
         {
@@ -223,7 +223,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnGroupMember(object sender, GroupMemberArgs e)
-        {var b=m_OnGroupMember;if(b!=null){b(sender, e);}}
+        {var handler=m_OnGroupMember;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<SendUserStateArgs> OnSendUserState
         {
@@ -237,7 +237,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnSendUserState(object sender, SendUserStateArgs e)
-        {var b=m_OnSendUserState;if(b!= null){b(sender, e);}}
+        {var handler=m_OnSendUserState;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<SendAddressArgs> OnSendAddress
         {
@@ -251,7 +251,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnSendAddress(object sender, SendAddressArgs e)
-        {var b=m_OnSendAddress;if(b!= null){b(sender, e);}}
+        {var handler=m_OnSendAddress;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<ObjectOfRedirectArgs> OnObjectOfRedirect
         {
@@ -265,7 +265,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnObjectOfRedirect(object sender, ObjectOfRedirectArgs e)
-        {var b=m_OnObjectOfRedirect;if(b!= null){b(sender, e);}}
+        {var handler=m_OnObjectOfRedirect;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<ConfNotifyArgs> OnConfNotify
         {
@@ -279,7 +279,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnConfNotify(object sender, ConfNotifyArgs e)
-        {var b=m_OnConfNotify;if(b!= null){b(sender, e);}}
+        {var handler=m_OnConfNotify;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<IdentityArgs> OnIdentity
         {
@@ -293,7 +293,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnIdentity(object sender, IdentityArgs e)
-        {var b=m_OnIdentity;if(b!= null){b(sender, e);}}
+        {var handler=m_OnIdentity;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<CallReminderArgs> OnCallReminder
         {
@@ -307,7 +307,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnCallReminder(object sender, CallReminderArgs e)
-        {var b=m_OnCallReminder;if(b!= null){b(sender, e);}}
+        {var handler=m_OnCallReminder;if(handler!=null){handler(sender, e);}}
 
         public virtual event EventHandler<ForwardingStateArgs> OnForwardingState
         {
@@ -321,7 +321,7 @@ namespace TMClientAccess
 
         [SpecialName]
         protected virtual void raise_OnForwardingState(object sender, ForwardingStateArgs e)
-        {var b= m_OnForwardingState;if(b!=null){b(sender, e);}}
+        {var handler=m_OnForwardingState;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<AcdCancelClientArgs> OnAcdCancelClient
         {
@@ -335,7 +335,7 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnAcdCancelClient(object sender, AcdCancelClientArgs e)
-        {var b=m_OnAcdCancelClient;if(b!=null){b(sender, e);}}
+        {var handler=m_OnAcdCancelClient;if(handler!=null){handler(sender, e);}}
         
         public virtual event EventHandler<TransferPendInfoArgs> OnTransferPendInfo
         {
@@ -349,14 +349,14 @@ namespace TMClientAccess
         
         [SpecialName]
         protected virtual void raise_OnTransferPendInfo(object sender, TransferPendInfoArgs e)
-        {var b=m_OnTransferPendInfo;if(b!= null){b(sender, e);}}
+        {var handler=m_OnTransferPendInfo;if(handler!=null){handler(sender, e);}}
 
         /// <summary>
-        /// Native event entry point. Only message 1045 is acted on, and only A_2 is passed on to
-        /// TranslateNetworkMessage; every other message id and A_1 are ignored without any error.
+        /// Native event entry point. Only message 1045 is acted on, and only lParam is passed on to
+        /// TranslateNetworkMessage; every other message id and wParam are ignored without any error.
         /// </summary>
-        private static unsafe void EvCallbackProc(uint A_0, ulong A_1, long A_2)
-        { if (A_0 == 1045) TranslateNetworkMessage(A_2); }
+        private static unsafe void EvCallbackProc(uint uMsg, ulong wParam, long lParam)
+        { if (uMsg == 1045) TranslateNetworkMessage(lParam); }
 
         /// <summary>
         /// Released in Cleanup; the code here never allocates it, so it must be allocated before
@@ -365,11 +365,11 @@ namespace TMClientAccess
         private GCHandle m_hGC;
 
         /// <summary>
-        /// Cleanup runs only when A_0 is true, so a call with false releases nothing and leaves the
-        /// static callback pointer and the handle as they were.
+        /// Cleanup runs only when disposing is true, so a call with false releases nothing and leaves
+        /// the static callback pointer and the handle as they were.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
-        {if (A_0)Cleanup();}
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {if (disposing)Cleanup();}
 
         /// <summary>
         /// Suppressing finalization is only correct while Dispose(true) does all of the cleanup; no

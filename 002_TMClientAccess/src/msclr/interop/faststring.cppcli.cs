@@ -14,7 +14,7 @@ namespace msclr.interop
 	}
 
 	/// <summary>
-	/// Holds a native ANSI buffer that is released through Module1.ahh on every dispose path.
+	/// Holds a native ANSI buffer that is released through Module1.FreeNative on every dispose path.
 	/// </summary>
 	internal class AnsiStringNode : context_node_base, IDisposable
 	{
@@ -26,26 +26,26 @@ namespace msclr.interop
 		/// </summary>
 		private unsafe void CleanUp()
 		{
-			Module1.ahh(_ptr);
+			Module1.FreeNative(_ptr);
 			_ptr = null;
 			GC.KeepAlive(this);
 		}
 
 		private unsafe void FreeBuffer()
 		{
-			Module1.ahh(_ptr);
+			Module1.FreeNative(_ptr);
 			_ptr = null;
 			GC.KeepAlive(this);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// Both branches release the same buffer; the flag only decides whether the call goes
 			// directly or through FreeBuffer.
-			if (A_0)
+			if (disposing)
 			{
-				Module1.ahh(_ptr);
+				Module1.FreeNative(_ptr);
 				_ptr = null;
 				GC.KeepAlive(this);
 				return;
@@ -55,7 +55,7 @@ namespace msclr.interop
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}
@@ -95,9 +95,9 @@ namespace msclr.interop
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				FreeString();
 				return;
@@ -107,7 +107,7 @@ namespace msclr.interop
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}
@@ -138,9 +138,9 @@ namespace msclr.interop
 			GC.KeepAlive(this);
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				DisposeAll();
 			}
@@ -148,7 +148,7 @@ namespace msclr.interop
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}
