@@ -44,7 +44,7 @@ namespace TMServerAccess
 
         public void Dispose()
         {
-            // A second call throws, because the GCHandle is already freed.
+            // A second call frees nothing, because the GCHandle is already freed.
             Dispose(true);
             GC.SuppressFinalize(this);
         }
