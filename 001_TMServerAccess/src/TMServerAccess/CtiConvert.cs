@@ -26,7 +26,7 @@ namespace TMServerAccess
         /// <summary>
         /// The signature must match DelDataCallbackProc so the native side can call it.
         /// </summary>
-        private static unsafe void EvCallbackProc(uint A_0, void* A_1)
+        private static unsafe void EvCallbackProc(uint APMIdentifr, void* APMData)
         {
         }
 

@@ -232,7 +232,7 @@ namespace TMServerAccess
 		/// </summary>
 		public void SendPBXLoginLines()
 		{
-			// This only issues the request. In this document, PBXInfo.OnLoginData is the only
+			// This only issues the request. In this library, PBXInfo.OnLoginData is the only
 			// event that carries login-line data.
 			TMServerAccessTorleTiaFuncs.CTI_GetPBXLoginLines();
 		}
@@ -756,8 +756,8 @@ namespace TMServerAccess
 					// the values are read above.
 					LoginDataArgs data = new LoginDataArgs(strDevice, strName, bLogin);
 
-					PBXInfo data2 = m_This;
-					data2.raise_OnLoginData(data2, data);
+					PBXInfo pbxInfo = m_This;
+					pbxInfo.raise_OnLoginData(pbxInfo, data);
 
 					break;
 				}
@@ -870,7 +870,7 @@ namespace msclr.interop
 
 		private unsafe void Release()
 		{
-			TMServerAccessTorleTiaFuncs.FreeNative((void*)_ptr);
+			TMServerAccessTorleTiaFuncs.FreeNative(_ptr);
 			_ptr = null;
 		}
 
@@ -884,7 +884,7 @@ namespace msclr.interop
 			// from Dispose or from a non-disposing path.
 			if (disposing)
 			{
-				TMServerAccessTorleTiaFuncs.FreeNative((void*)_ptr);
+				TMServerAccessTorleTiaFuncs.FreeNative(_ptr);
 				_ptr = null;
 			}
 			else
@@ -910,8 +910,7 @@ namespace msclr.interop
 			// StringToHGlobalUni allocates a null-terminated UTF-16 copy in unmanaged memory, and
 			// its address is written into the caller's slot. This node owns that allocation. A
 			// null string yields IntPtr.Zero, so the caller's slot receives a null pointer.
-			IntPtr ip = Marshal.StringToHGlobalUni(_from_object);
-			_ip = ip;
+			_ip = Marshal.StringToHGlobalUni(_from_object);
 			*_to_object = (char*)_ip.ToPointer();
 		}
 

@@ -42,9 +42,8 @@ namespace msclr.interop
         /// </summary>
         public unsafe UnicodeStringMarshaler(char** _to_object, string _from_object)
         {
-            IntPtr _local_ip = Marshal.StringToHGlobalUni(_from_object);
-            _ip = _local_ip;
-            *_to_object = (char*)_local_ip.ToPointer();
+            _ip = Marshal.StringToHGlobalUni(_from_object);
+            *_to_object = (char*)_ip.ToPointer();
             // Keeps the object alive until the pointer is handed out, so a finalizer cannot free
             // the memory first.
             GC.KeepAlive(this);
@@ -77,7 +76,7 @@ namespace msclr.interop
     }
 
     /// <summary>
-    /// Owns one native pointer that Module1.hw releases on either dispose path.
+    /// Owns one native pointer that Module1.FreeNative releases on either dispose path.
     /// </summary>
     internal class NativePointerHolder : context_node_base, IDisposable
     {
@@ -102,14 +101,14 @@ namespace msclr.interop
 
         unsafe void DisposeManaged()
         {
-            Module1.hw((void*)_ptr);
+            Module1.FreeNative((void*)_ptr);
             _ptr = null;
             GC.KeepAlive(this);
         }
 
         unsafe void FreeNative()
         {
-            Module1.hw((void*)_ptr);
+            Module1.FreeNative((void*)_ptr);
             _ptr = null;
             GC.KeepAlive(this);
         }
@@ -145,10 +144,10 @@ namespace msclr.interop
         {
             foreach (object item in _clean_up_list)
             {
-                IDisposable i = item as IDisposable;
-                if (i != null)
+                IDisposable disposable = item as IDisposable;
+                if (disposable != null)
                 {
-                    i.Dispose();
+                    disposable.Dispose();
                 }
             }
             GC.KeepAlive(this);

@@ -71,10 +71,8 @@ namespace msclr.interop
 		/// </summary>
 		public unsafe UnicodeStringNode(char** _to_object, string _from_object)
 		{
-			IntPtr intPtr = Marshal.StringToHGlobalUni(_from_object);
-			_ip = intPtr;
-			IntPtr* ptr = (IntPtr*)_to_object;
-			*ptr = (IntPtr)_ip.ToPointer();
+			_ip = Marshal.StringToHGlobalUni(_from_object);
+			*_to_object = (char*)_ip.ToPointer();
 			GC.KeepAlive(this);
 		}
 
