@@ -940,7 +940,7 @@ namespace msclr.interop
 	}
 } // namespace msclr.interop
 
-namespace b
+namespace CrtImplementationDetails
 {
 	/// <summary>
 	/// The exception that is thrown to indicate that the initialization of the
@@ -1123,7 +1123,7 @@ namespace b
 			}
 		}
 	} // class ModuleUninitializer
-} // namespace b
+} // namespace CrtImplementationDetails
 
 /// <summary>
 /// call back function pointer definition

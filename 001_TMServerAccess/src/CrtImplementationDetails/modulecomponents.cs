@@ -8,7 +8,7 @@ using System.Security;
 using System.Security.Permissions;
 using System.Security.Policy;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	/// <summary>
 	/// Raised when the C++ module fails to initialise while loading.
@@ -72,14 +72,14 @@ namespace b
 		public override string ToString()
 		{
 			// Missing parts become empty strings, so the text format never breaks on null.
-			string text = ((InnerException != null) ? InnerException.ToString() : string.Empty);
-			string text2 = ((NestedException != null) ? NestedException.ToString() : string.Empty);
-			return string.Format("\n{0}: {1}\n--- Start of primary exception ---\n{2}\n--- End of primary exception ---\n\n--- Start of nested exception ---\n{3}\n--- End of nested exception ---\n", new object[4]
+			string innerString = ((InnerException != null) ? InnerException.ToString() : string.Empty);
+			string nestedString = ((NestedException != null) ? NestedException.ToString() : string.Empty);
+			return string.Format(formatString, new object[4]
 			{
 				GetType(),
 				(Message != null) ? Message : string.Empty,
-				(text != null) ? text : string.Empty,
-				(text2 != null) ? text2 : string.Empty
+				(innerString != null) ? innerString : string.Empty,
+				(nestedString != null) ? nestedString : string.Empty
 			});
 		}
 
@@ -116,10 +116,10 @@ namespace b
 		[SecuritySafeCritical]
 		private ModuleUninitializer()
 		{
-			EventHandler value = SingletonDomainUnload;
-			AppDomain.CurrentDomain.DomainUnload += value;
+			EventHandler handler = SingletonDomainUnload;
+			AppDomain.CurrentDomain.DomainUnload += handler;
 			// Subscribed to both events so cleanup runs on domain unload and on process exit.
-			AppDomain.CurrentDomain.ProcessExit += value;
+			AppDomain.CurrentDomain.ProcessExit += handler;
 		}
 
 		[SecurityCritical]
