@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System;
-using TMClientAccess;
 using TMClientAccessArgs;
 
 
